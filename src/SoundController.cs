@@ -22,58 +22,58 @@ public class SoundController : SingletonBehaviour<SoundController>
         source.volume = sourceArrowThrow.volume = victoryDefeat.volume = 0.7f;
         sourceYayGerme.volume = 0.55f;
     }
-    public void PlayButtonClickSound(float waitTime)
+    public void PlayButtonClickSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(buttonClick, waitTime));
     }
-    public void PlayYayGerme1Sound(float waitTime)
+    public void PlayYayGerme1Sound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundGerme(yayGerme1, waitTime));
     }
-    public void PlayYayGerme2Sound(float waitTime)
+    public void PlayYayGerme2Sound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundGerme(yayGerme2, waitTime));
     }
-    public void PlayYayGerme3Sound(float waitTime)
+    public void PlayYayGerme3Sound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundGerme(yayGerme3, waitTime));
     }
-    public void PlayYayGerme4Sound(float waitTime)
+    public void PlayYayGerme4Sound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundGerme(yayGerme4, waitTime));
     }
-    public void PlayArrowThrowSound(float waitTime)
+    public void PlayArrowThrowSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundArrowThrow(arrowThrow, waitTime));
     }
-    public void PlayArrowThrowFlamedSound(float waitTime)
+    public void PlayArrowThrowFlamedSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundArrowThrow(arrowThrowFlamed, waitTime));
     }
-    public void PlayArrowThrowStrongSound(float waitTime)
+    public void PlayArrowThrowStrongSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundArrowThrow(arrowThrowStrong, waitTime));
     }
-    public void PlayArrowPenetrateSound(float waitTime)
+    public void PlayArrowPenetrateSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(arrowPenetrate, waitTime));
     }
-    public void PlayArrowFireIdleSound(float waitTime)
+    public void PlayArrowFireIdleSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(arrowFireSound, waitTime));
     }
-    public void PlayArrowCrackSound(float waitTime)
+    public void PlayArrowCrackSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(arrowCrack, waitTime));
     }
-    public void PlayHitHeadSound(float waitTime)
+    public void PlayHitHeadSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(hitHead, waitTime));
     }
     /// <summary>
     /// Picks one of two body-hit clips with equal odds so repeated hits sound less uniform.
     /// </summary>
-    public void PlayHitBodySound(float waitTime)
+    public void PlayHitBodySound(float waitTime = 0f)
     {
         if (Random.value < 0.5f)
             StartCoroutine(_PlaySound(hitBody, waitTime));
@@ -83,78 +83,78 @@ public class SoundController : SingletonBehaviour<SoundController>
     /// <summary>
     /// Same even split between the two leg-hit clips.
     /// </summary>
-    public void PlayHitLegSound(float waitTime)
+    public void PlayHitLegSound(float waitTime = 0f)
     {
         if (Random.value < 0.5f)
             StartCoroutine(_PlaySound(hitLeg, waitTime));
         else
             StartCoroutine(_PlaySound(hitLeg2, waitTime));
     }
-    public void PlayHitHeadSamanSound(float waitTime)
+    public void PlayHitHeadSamanSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(hitHeadSaman, waitTime));
     }
-    public void PlayHitBodySamanSound(float waitTime)
+    public void PlayHitBodySamanSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(hitBodySaman, waitTime));
     }
-    public void PlayHitLegSamanSound(float waitTime)
+    public void PlayHitLegSamanSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(hitLegSaman, waitTime));
     }
-    public void PlayDisappearSamanSound(float waitTime)
+    public void PlayDisappearSamanSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(disappearSaman, waitTime));
     } 
-    public void PlayHelmetDownSound(float waitTime)
+    public void PlayHelmetDownSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(helmetDown, waitTime));
     }
-    public void PlayDeathEnemySound(float waitTime)
+    public void PlayDeathEnemySound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(deathEnemy, waitTime));
     }
-    public void PlayDeathPlayerSound(float waitTime)
+    public void PlayDeathPlayerSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(deathPlayer, waitTime));
     }
-    public void PlayBloodSquirtSound(float waitTime)
+    public void PlayBloodSquirtSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(bloodSquirt, waitTime));
     }
-    public void PlayPotionShatterSound(float waitTime)
+    public void PlayPotionShatterSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(potionShatter, waitTime));
     }
-    public void PlayCoinCaseHitSound(float waitTime)
+    public void PlayCoinCaseHitSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(coinCaseSound, waitTime));
     }
-    public void PlayBuyItemSound(float waitTime)
+    public void PlayBuyItemSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(buyItem, waitTime));
     }
-    public void PlayDiamondBuy(float waitTime)
+    public void PlayDiamondBuy(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(diamondBuy, waitTime));
     }
-    public void PlayDiamondSpend(float waitTime)
+    public void PlayDiamondSpend(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(diamondSpend, waitTime));
     }
-    public void PlayMapCollectCoin(float waitTime)
+    public void PlayMapCollectCoin(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(mapCollectCoin, waitTime));
     }
-    public void PlayNotHaveEnoughCoin4ItemSound(float waitTime)
+    public void PlayNotHaveEnoughCoin4ItemSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(couldNotBuyItem, waitTime));
     }
-    public void PlayShieldActiveSound(float waitTime)
+    public void PlayShieldActiveSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(shieldSound, waitTime));
     }
-    public void PlayCountDownSound(float waitTime)
+    public void PlayCountDownSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(countDown, waitTime));
     }
@@ -162,44 +162,44 @@ public class SoundController : SingletonBehaviour<SoundController>
     /// Victory and defeat clips go to their own source so StopVictoryDefeatSound can cut them
     /// without silencing other effects.
     /// </summary>
-    public void PlayVictorySound(float waitTime)
+    public void PlayVictorySound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundVictory(victory, waitTime));
     }
-    public void PlayCampaignVictorySound(float waitTime)
+    public void PlayCampaignVictorySound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundVictory(campaignVictory, waitTime));
     }
-    public void PlayDefeatSound(float waitTime)
+    public void PlayDefeatSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundVictory(defeat, waitTime));
     }
-    public void PlayCampaignDefeatSound(float waitTime)
+    public void PlayCampaignDefeatSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySoundVictory(campaignDefeat, waitTime));
     }
 
-    public void PlayDragonFlameSound(float waitTime)
+    public void PlayDragonFlameSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(dragonFlame, waitTime));
     }
-    public void PlayDragonHeadshotSound(float waitTime)
+    public void PlayDragonHeadshotSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(dragonHeadshot, waitTime));
     }
-    public void PlayDragonDeathSound(float waitTime)
+    public void PlayDragonDeathSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(dragonDeath, waitTime));
     }
-    public void PlayBatFlySound(float waitTime)
+    public void PlayBatFlySound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(batFly, waitTime));
     }
-    public void PlayBatHitSound(float waitTime)
+    public void PlayBatHitSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(batHit, waitTime));
     }
-    public void PlayBatBiteSound(float waitTime)
+    public void PlayBatBiteSound(float waitTime = 0f)
     {
         StartCoroutine(_PlaySound(batBite, waitTime));
     }
