@@ -153,7 +153,6 @@ public static class PhotonNetwork
         }
     }
 
-    private const string ServerName = "offline";
     private static readonly Queue<KeyValuePair<string, object[]>> pending = new Queue<KeyValuePair<string, object[]>>();
     private static Handler handler;
     private static int lastViewSubId;

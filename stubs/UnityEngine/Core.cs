@@ -127,6 +127,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(required.type) == null) AddComponent(required.type);
+            if (type == typeof(Transform)) return transform;
             if (type == typeof(RectTransform))
             {
                 if (!(transform is RectTransform)) UseRectTransform();

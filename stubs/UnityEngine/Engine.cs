@@ -91,6 +91,13 @@ namespace UnityEngine
             Physics.Reset();
             EventSystems.EventSystem.Reset();
             AdNetwork.Reset();
+            LeanTween.Reset();
+            iTween.Reset();
+            PhotonNetwork.Reset();
+            DragonBones.UnityFactory.Reset();
+            Assets.SimpleAndroidNotifications.NotificationManager.Reset();
+            GameOfWhales.Reset();
+            Firebase.RemoteConfig.FirebaseRemoteConfig.Reset();
         }
 
         static void Mark(GameObject go)
@@ -115,6 +122,40 @@ namespace UnityEngine
             if (outer) deferred = new List<Component>();
             try { build(); }
             finally { if (outer) Flush(); }
+        }
+
+        /// <summary>What a scene file gives a component: every serialized field still empty gets a blank placeholder
+        /// (a GameObject, a component on a new GameObject, a blank asset, or an array of `count` of them).</summary>
+        public static T Fill<T>(this T target, int count = 12) where T : Component
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(all))
+                {
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                    object value = f.GetValue(target);
+                    if (f.FieldType.IsArray && (value == null || ((Array)value).Length == 0))
+                    {
+                        Type element = f.FieldType.GetElementType();
+                        if (!typeof(Object).IsAssignableFrom(element)) continue;
+                        Array array = Array.CreateInstance(element, count);
+                        for (int i = 0; i < count; i++) array.SetValue(Blank(element, f.Name + i), i);
+                        f.SetValue(target, array);
+                    }
+                    else if (typeof(Object).IsAssignableFrom(f.FieldType) && (Object)value == null)
+                        f.SetValue(target, Blank(f.FieldType, f.Name));
+                }
+            return target;
+        }
+
+        /// <summary>A blank placeholder: a GameObject, a component on its own GameObject, or an asset.</summary>
+        public static Object Blank(Type type, string name)
+        {
+            if (type == typeof(GameObject)) return new GameObject(name);
+            if (typeof(Component).IsAssignableFrom(type)) return new GameObject(name).AddComponent(type);
+            var asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = name;
+            return asset;
         }
 
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) Frame(); }
