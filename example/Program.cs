@@ -26,8 +26,13 @@ public static class StartScenes
             controllers.AddComponent<Purchaser>();
             controllers.AddComponent<GoWController>();
             controllers.AddComponent<LocalizationManager>().Fill();
-            new GameObject("Sound").AddComponent<SoundController>().Fill();
-            new GameObject("Music").AddComponent<BGMusicController>().Fill();
+            // The sources sit on the controllers' own objects, which the game keeps across scenes.
+            var sound = new GameObject("Sound");
+            sound.AddComponent<SoundController>().Set("source", sound.AddComponent<AudioSource>())
+                .Set("sourceYayGerme", sound.AddComponent<AudioSource>()).Set("victoryDefeat", sound.AddComponent<AudioSource>())
+                .Set("sourceArrowThrow", sound.AddComponent<AudioSource>()).Fill();
+            var music = new GameObject("Music");
+            music.AddComponent<BGMusicController>().Set("source", music.AddComponent<AudioSource>()).Fill();
         });
     }
 
@@ -47,12 +52,17 @@ public static class StartScenes
             dropdown.options.Add(new Dropdown.OptionData("English"));
             dropdown.options.Add(new Dropdown.OptionData("Arabic"));
             dropdown.captionText = new GameObject("Caption").AddComponent<Text>();
-            typeof(IUMainMenu).GetField("ratePanel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(menu, rate);
-            typeof(IUMainMenu).GetField("languageDropDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(menu, dropdown);
-            menu.Fill(20);
+            menu.Set("ratePanel", rate).Set("languageDropDown", dropdown).Fill(20);
             GameObject.Find("iAPPanel").SetActive(false);
             GameObject.Find("settingsPanel").SetActive(false);
         });
+    }
+
+    /// <summary>Sets a serialized field, as the scene file does.</summary>
+    static T Set<T>(this T target, string field, object value)
+    {
+        typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+        return target;
     }
 
     static void Main()

@@ -214,9 +214,10 @@ public class ArrowMovementTraining : MonoBehaviour
                     if (Time.time - startTime > throwInterval)
                     {
                         trajectorySpeed = Vector3.Distance(touchStartPos, touchEndPos) * 20;
-                        // With Chukonu as TryBow, the draw always lands in stage 4 at max speed,
-                        // whatever the drag length.
-                        if (SingletonBehaviour<InventoryController>.instance.TryBow == BowType.Chukonu)
+                        // With the Chukonu as the training's current bow, the draw always lands in
+                        // stage 4 at max speed, whatever the drag length. (It read the shop's
+                        // InventoryController.TryBow, which the training's bow buttons never change.)
+                        if (SingletonBehaviour<TrainingManager>.instance.CurrentBow == BowType.Chukonu)
                         {
                             trajectorySpeed = maxSpeed + 1;
                         }
@@ -412,11 +413,13 @@ public class ArrowMovementTraining : MonoBehaviour
             rigidBody.AddForce(dir * throwSpeed, ForceMode2D.Force);
         }
 
-        if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Normal)
+        // The sound follows the arrow type picked in training (it read the equipped
+        // InventoryController.CurrentArrow instead).
+        if (SingletonBehaviour<TrainingManager>.instance.CurrentArrow == ArrowType.Normal)
         {
             SingletonBehaviour<SoundController>.instance.PlayArrowThrowSound(0f);
         }
-        else if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Flamed)
+        else if (SingletonBehaviour<TrainingManager>.instance.CurrentArrow == ArrowType.Flamed)
         {
             SingletonBehaviour<SoundController>.instance.PlayArrowThrowFlamedSound(0f);
         }

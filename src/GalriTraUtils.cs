@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Tells whether a rewarded video is ready to be shown.
+/// Tells whether a rewarded video is ready to be shown (isVideoLoaded), as the ad network last
+/// said.
 /// </summary>
 public class GalriTraUtils : MonoBehaviour
 {
@@ -12,5 +13,10 @@ public class GalriTraUtils : MonoBehaviour
     void Awake()
     {
         THIS = this;
+    }
+
+    void Update()
+    {
+        isVideoLoaded = AdNetwork.VideoReady;
     }
 }

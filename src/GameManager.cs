@@ -808,14 +808,14 @@ public class GameManager : SingletonBehaviour<GameManager>
 
     /// <summary>
     /// Adds one health every 0.02 s, counting from the starting health up to the slider maximum.
-    /// Example: starting at 40 with a maximum of 100, this runs 61 steps over about 1.2 s.
+    /// Example: starting at 40 with a maximum of 100, this runs 60 steps over about 1.2 s.
     /// </summary>
     IEnumerator _PlayerHealthPotion()
     {
         // animation
         var startHealth = playerHealth;
 
-        while (startHealth <= playerHealthSlider.maxValue)
+        while (startHealth < playerHealthSlider.maxValue)
         {
             playerHealth++;
             yield return new WaitForSeconds(0.02f);
@@ -837,7 +837,7 @@ public class GameManager : SingletonBehaviour<GameManager>
             var startHealth = playerHealth;
 
             //animation
-            while (startHealth <= playerHealthSlider.maxValue)
+            while (startHealth < playerHealthSlider.maxValue)
             {
                 playerHealth++;
                 yield return new WaitForSeconds(0.09f);
@@ -1738,7 +1738,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 
         // While a restored match is pending, saved spawn points are used in saved order, one per
         // enemy, before falling back to random ones.
-        if (EncryptedPlayerPrefs.GetInt("StateReturn", 0) == 1)
+        if (this.loadSPIs.Count > 0)
         {
             if (this.loadSPIs.Count > 0)
             {
@@ -2136,6 +2136,7 @@ public class GameManager : SingletonBehaviour<GameManager>
         // Whole seconds since the match began, shown as hh:mm:ss. Example: 3725 gives 01:02:05.
         int sPT = (int)(Time.time - playTimeStart);
         SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed(sPT);
+        playTimeStart = Time.time;
 
         TimeSpan t = TimeSpan.FromSeconds(sPT);
         string answer = string.Format("{0:D2}:{1:D2}:{2:D2}",
@@ -2537,8 +2538,8 @@ public class GameManager : SingletonBehaviour<GameManager>
     }
 
     /// <summary>
-    /// Leaving the scene puts the music volume back and adds the time since the match began to the
-    /// play-time total.
+    /// Leaving the scene puts the music volume back and adds the play time not counted yet (since the
+    /// match began, or since the game-over screen counted it) to the play-time total.
     /// </summary>
     void OnDestroy()
     {

@@ -10,7 +10,7 @@ public class OwnAdController : SingletonBehaviour<OwnAdController>
     private bool isPromoteNumberDifferent = false;
     private bool isAdShown = false;
    
-    private string serverURL = "https://data.promo-server.example/promo/android/dialog/";
+    [SerializeField] private string serverURL = "https://data.promo-server.example/promo/android/dialog/";
 
     private string gameFilename = "archers_en.txt";
     private string promoteAppBundleID = string.Empty;

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Empty component: Start and Update do nothing.
+/// Sits on the tutorial enemy's body collider: an arrow hitting it is a body shot (50). It was
+/// empty, so TutorialEnemy.BodyShotEnemy had no caller.
 /// </summary>
 public class TutorialBodyScript : MonoBehaviour {
 
@@ -14,4 +15,15 @@ public class TutorialBodyScript : MonoBehaviour {
 	void Update () {
 	
 	}
+
+    void OnTriggerEnter2D(Collider2D coll)
+    {
+        if (coll.gameObject.tag == "Arrow" && transform.parent.tag == "Enemy")
+        {
+            ArrowType aType = ArrowType.Standard;
+
+            // The arrow's name is passed on so one arrow counts only once.
+            transform.parent.GetComponent<TutorialEnemy>().BodyShotEnemy(gameObject.GetComponent<Rigidbody2D>(), aType, coll.name);
+        }
+    }
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Both methods are empty, so this component adds no behaviour.
+/// Sits on the tutorial enemy's leg collider: an arrow hitting it is a leg shot (34). It was
+/// empty, so TutorialEnemy.LegShotEnemy had no caller.
 /// </summary>
 public class TutorialLegScript : MonoBehaviour
 {
@@ -13,5 +14,16 @@ public class TutorialLegScript : MonoBehaviour
     void Update()
     {
 
+    }
+
+    void OnTriggerEnter2D(Collider2D coll)
+    {
+        if (coll.gameObject.tag == "Arrow" && transform.parent.tag == "Enemy")
+        {
+            ArrowType aType = ArrowType.Standard;
+
+            // The arrow's name is passed on so one arrow counts only once.
+            transform.parent.GetComponent<TutorialEnemy>().LegShotEnemy(gameObject.GetComponent<Rigidbody2D>(), aType, coll.name);
+        }
     }
 }

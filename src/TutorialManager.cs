@@ -394,7 +394,8 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 
     /// <summary>
     /// The body ends with yield break, so it runs once. The enemy appears 2 s after the start, one
-    /// second after the shield text replaces the head-shot text.
+    /// second after the shield text replaces the head-shot text. Once the shield is used the
+    /// tutorial is finished and "SingleMain" is loaded 2 s later.
     /// </summary>
     IEnumerator UseShield()
     {
@@ -425,6 +426,12 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 
             }
             hand.SetActive(false);
+            // The last step is done: the tutorial is marked finished, so IUMainMenu's single game
+            // button no longer sends the player here, and after the final text the single game
+            // begins. (Nothing wrote "TutorialFinished", so the tutorial never ended.)
+            EncryptedPlayerPrefs.SetInt("TutorialFinished", 1);
+            yield return new WaitForSeconds(2f);
+            SceneManager.LoadScene("SingleMain");
             yield break;
         }
     }

@@ -339,7 +339,6 @@ public class UIMain : SingletonBehaviour<UIMain>
     public void ButtonContinueScreenVideoAd()
     {
         Debug.LogError("----nhan 1");
-        SingletonBehaviour<GameManager>.instance.ContinueGame(true);
         if (GalriTraUtils.THIS.isVideoLoaded)
         {
             SingletonBehaviour<GameManager>.instance.ContinueGame(true);

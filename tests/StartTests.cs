@@ -18,6 +18,7 @@ public class StartTests : GameTest
         Host.RunFrames(2);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.NotNull(InventoryController.instance);
+        Assert.True(PlayGames.SignedIn);
         Assert.Equal("0", IUMainMenu.instance.Get<Text>("coinsText").text);
         Assert.Empty(Host.Exceptions);
     }

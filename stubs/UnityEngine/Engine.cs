@@ -91,6 +91,7 @@ namespace UnityEngine
             Physics.Reset();
             EventSystems.EventSystem.Reset();
             AdNetwork.Reset();
+            Billing.Reset();
             LeanTween.Reset();
             iTween.Reset();
             PhotonNetwork.Reset();
@@ -98,6 +99,7 @@ namespace UnityEngine
             Assets.SimpleAndroidNotifications.NotificationManager.Reset();
             GameOfWhales.Reset();
             Firebase.RemoteConfig.FirebaseRemoteConfig.Reset();
+            PlayGames.Reset();
         }
 
         static void Mark(GameObject go)

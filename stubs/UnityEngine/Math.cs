@@ -64,6 +64,12 @@ namespace UnityEngine
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        {
+            Vector3 d = target - current;
+            float dist = d.magnitude;
+            return dist <= maxDistanceDelta || dist == 0f ? target : current + d / dist * maxDistanceDelta;
+        }
 
         // Unsigned angle in degrees, 0 to 180.
         public static float Angle(Vector3 from, Vector3 to)
