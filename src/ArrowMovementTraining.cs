@@ -215,8 +215,7 @@ public class ArrowMovementTraining : MonoBehaviour
                     {
                         trajectorySpeed = Vector3.Distance(touchStartPos, touchEndPos) * 20;
                         // With the Chukonu as the training's current bow, the draw always lands in
-                        // stage 4 at max speed, whatever the drag length. (It read the shop's
-                        // InventoryController.TryBow, which the training's bow buttons never change.)
+                        // stage 4 at max speed, whatever the drag length.
                         if (SingletonBehaviour<TrainingManager>.instance.CurrentBow == BowType.Chukonu)
                         {
                             trajectorySpeed = maxSpeed + 1;
@@ -413,8 +412,6 @@ public class ArrowMovementTraining : MonoBehaviour
             rigidBody.AddForce(dir * throwSpeed, ForceMode2D.Force);
         }
 
-        // The sound follows the arrow type picked in training (it read the equipped
-        // InventoryController.CurrentArrow instead).
         if (SingletonBehaviour<TrainingManager>.instance.CurrentArrow == ArrowType.Normal)
         {
             SingletonBehaviour<SoundController>.instance.PlayArrowThrowSound(0f);

@@ -50,8 +50,7 @@ public class TutorialArrow : MonoBehaviour {
         startTime = Time.time;
         bowState = 0;
         // Each arrow gets a name of its own, as ArrowMovement gives its arrows, so that
-        // TutorialEnemy's lastArrowName check only stops one arrow counting twice. (Every arrow was
-        // "...(Clone)", so after the first body or leg hit no other arrow's hit counted.)
+        // TutorialEnemy's lastArrowName check only stops one arrow counting twice.
         gameObject.name = "Arrow_" + GetInstanceID();
     }
 

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits on the tutorial enemy's body collider: an arrow hitting it is a body shot (50). It was
-/// empty, so TutorialEnemy.BodyShotEnemy had no caller.
+/// Sits on the tutorial enemy's body collider: an arrow hitting it is a body shot (50).
 /// </summary>
 public class TutorialBodyScript : MonoBehaviour {
 

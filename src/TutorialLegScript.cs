@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits on the tutorial enemy's leg collider: an arrow hitting it is a leg shot (34). It was
-/// empty, so TutorialEnemy.LegShotEnemy had no caller.
+/// Sits on the tutorial enemy's leg collider: an arrow hitting it is a leg shot (34).
 /// </summary>
 public class TutorialLegScript : MonoBehaviour
 {

@@ -428,7 +428,7 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
             hand.SetActive(false);
             // The last step is done: the tutorial is marked finished, so IUMainMenu's single game
             // button no longer sends the player here, and after the final text the single game
-            // begins. (Nothing wrote "TutorialFinished", so the tutorial never ended.)
+            // begins.
             EncryptedPlayerPrefs.SetInt("TutorialFinished", 1);
             yield return new WaitForSeconds(2f);
             SceneManager.LoadScene("SingleMain");

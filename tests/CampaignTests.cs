@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -11,13 +12,13 @@ public class CampaignTests : GameTest
     static GameManager GM { get { return GameManager.instance; } }
     static int Score { get { return GM.Get<CodeStage.AntiCheat.ObscuredTypes.ObscuredInt>("score"); } }
 
-    // From the map of the island, with the level the newest unlocked one.
-    static void Campaign(int island, int level)
+    // From the map of the island, with the level the newest unlocked one unless another is given.
+    static void Campaign(int island, int level, int unlocked = 0)
     {
         CampaignScenes.Register();
         SingleScenes.Register(CampaignScenes.Match);
         Scenes.StartGame();
-        EncryptedPlayerPrefs.SetInt("CampaignUnlockedLevel", level);
+        EncryptedPlayerPrefs.SetInt("CampaignUnlockedLevel", System.Math.Max(level, unlocked));
         SceneManager.LoadScene(island == 0 ? "CampaignMapA" : "CampaignMap");
         Host.RunFrames(2);
         Level(island, level);
@@ -199,6 +200,7 @@ public class CampaignTests : GameTest
         Assert.True(health < 100);
         Host.RunSeconds(2f);
         Assert.Equal(1, Score);
+        int spi = SingleScenes.Enemies()[0].SpawnPointIndex;
 
         UIMain.instance.ButtonPauseScreenHome();
         Assert.True(UIMain.instance.CampBack2MapScreen.activeSelf);
@@ -212,6 +214,34 @@ public class CampaignTests : GameTest
         Assert.Equal(health, SingleScenes.Health);
         Assert.Equal(1f, CampaignAManager.instance.Get<Slider>("progressSlider").value);
         Assert.Equal(2, SingleScenes.Enemies().Length);
+        Assert.Contains(spi, SingleScenes.Enemies().Select(e => e.SpawnPointIndex));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void ReplayingAPassedLevelOffersNoSaveAndAWatchedVideoDoublesItsCoinsLeavingTheUnlockedLevel()
+    {
+        Campaign(0, 1, 3);
+        UIMain.instance.ButtonPauseScreenHome();
+        Assert.True(UIMain.instance.CampFigtAgainProgressLostScreen.activeSelf);
+        Assert.False(UIMain.instance.CampBack2MapScreen.activeSelf);
+        UIMain.instance.ButtonCampFightAgainProgressLostNo();
+        Assert.Equal(1f, Time.timeScale);
+
+        GM.CoinAdd(100);
+        for (int kill = 0; kill < 3; kill++)
+        {
+            HeadShot();
+            Host.RunSeconds(2.1f);
+        }
+        Assert.True(CampaignAManager.instance.Get<GameObject>("victoryX2CoinsScreen").activeSelf);
+        AdNetwork.VideoReady = true;
+        Host.RunFrames(1);
+        UIMain.instance.ButtonCampVictoryX2CoinsScreenYes();
+        AdNetwork.Close(true);
+        Assert.Equal(200, EncryptedPlayerPrefs.GetInt("CoinCount", 0));
+        Assert.True(CampaignAManager.instance.Get<GameObject>("victoryScreen").activeSelf);
+        Assert.Equal(3, EncryptedPlayerPrefs.GetInt("CampaignUnlockedLevel", 1));
         Assert.Empty(Host.Exceptions);
     }
 }
