@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
@@ -152,22 +153,17 @@ public class EnemyBehaviour : MonoBehaviour
 
     public void BodyShotEnemy(Rigidbody2D rb, ArrowType aType, string aName)
     {
-        // Body and leg share the 0.1 s timer and the arrow name, so a piercing arrow that touches
-        // several colliders counts once.
-        if (Time.time - lastShotTime < 0.1f)
-            return;
-
-        lastShotTime = Time.time;
-
-        if (lastArrowName != aName)
-        {
-            lastArrowName = aName;
-            SingletonBehaviour<SoundController>.instance.PlayHitBodySound();
-            Shot(rb, aType, 50);
-        }
+        PartShot(rb, aType, aName, 50, () => SingletonBehaviour<SoundController>.instance.PlayHitBodySound());
     }
 
     public void LegShotEnemy(Rigidbody2D rb, ArrowType aType, string aName)
+    {
+        PartShot(rb, aType, aName, 34, () => SingletonBehaviour<SoundController>.instance.PlayHitLegSound());
+    }
+
+    // Body and leg share the 0.1 s timer and the arrow name, so a piercing arrow that touches
+    // several colliders counts once.
+    private void PartShot(Rigidbody2D rb, ArrowType aType, string aName, int healthSubtract, Action playSound)
     {
         if (Time.time - lastShotTime < 0.1f)
             return;
@@ -177,8 +173,8 @@ public class EnemyBehaviour : MonoBehaviour
         if (lastArrowName != aName)
         {
             lastArrowName = aName;
-            SingletonBehaviour<SoundController>.instance.PlayHitLegSound();
-            Shot(rb, aType, 34);
+            playSound();
+            Shot(rb, aType, healthSubtract);
         }
     }
 
