@@ -49,9 +49,6 @@ public class TutorialArrow : MonoBehaviour {
         throwInterval = SingletonBehaviour<TutorialManager>.instance.ArrowStartAnimTime;
         startTime = Time.time;
         bowState = 0;
-        // Each arrow gets a name of its own, as ArrowMovement gives its arrows, so that
-        // TutorialEnemy's lastArrowName check only stops one arrow counting twice.
-        gameObject.name = "Arrow_" + GetInstanceID();
     }
 
     void Update() {

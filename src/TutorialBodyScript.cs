@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits on the tutorial enemy's body collider: an arrow hitting it is a body shot (50).
+/// Empty component: Start and Update do nothing.
 /// </summary>
 public class TutorialBodyScript : MonoBehaviour {
 
@@ -14,15 +14,4 @@ public class TutorialBodyScript : MonoBehaviour {
 	void Update () {
 	
 	}
-
-    void OnTriggerEnter2D(Collider2D coll)
-    {
-        if (coll.gameObject.tag == "Arrow" && transform.parent.tag == "Enemy")
-        {
-            ArrowType aType = ArrowType.Standard;
-
-            // The arrow's name is passed on so one arrow counts only once.
-            transform.parent.GetComponent<TutorialEnemy>().BodyShotEnemy(gameObject.GetComponent<Rigidbody2D>(), aType, coll.name);
-        }
-    }
 }

@@ -388,6 +388,8 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
         // step.
         if (texts[4].activeSelf)
         {
+            // The shield step's enemy is not for a head shot: its arrow must come.
+            ready4Headshot = false;
             StartCoroutine(UseShield());
         }
     }

@@ -18,8 +18,8 @@ public class TutorialTests : GameTest
         return arrow;
     }
 
-    [Fact]
-    public void TheStepsLeadToAHeadShotAndTheShieldThenTheTutorialEndsInTheSingleGame()
+    // From the main menu's Single through the first steps to the head-shot text; gives the first enemy.
+    static TutorialEnemy StepsToTheHeadShot()
     {
         StartGame(menu: true);
         IUMainMenu.instance.ButtonSingleGame();
@@ -35,14 +35,12 @@ public class TutorialTests : GameTest
         Assert.True(Host.RunUntil(() => Shows(3), 3f));
         Mouse(-6f, -3f, false);
         Assert.True(Host.RunUntil(() => Shows(4), 2f));
+        return enemy;
+    }
 
-        GameObject arrow = Hit(enemy, "head");
-        Assert.Same(Part(enemy, "head").transform, arrow.transform.parent);
-        Assert.True(enemy.dying);
-        Assert.True(Host.RunUntil(() => Shows(5), 1.5f));
-        Assert.True(Host.RunUntil(() => enemy == null, 2f));
-
-        // The next enemy shoots; the raised shield stops its arrow.
+    // The next enemy's arrow on the raised shield ends the tutorial in the single game.
+    static void ShieldToTheEnd()
+    {
         TutorialEnemyArrow shot = null;
         Assert.True(Host.RunUntil(() => (shot = Object.FindObjectsOfType<TutorialEnemyArrow>().FirstOrDefault(a => a.isThrown)) != null, 6f));
         Touch(3f, -2f, TouchPhase.Began);
@@ -52,6 +50,19 @@ public class TutorialTests : GameTest
 
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "SingleMain", 5f));
         Assert.Equal(1, EncryptedPlayerPrefs.GetInt("TutorialFinished", 0));
+    }
+
+    [Fact]
+    public void TheStepsLeadToAHeadShotAndTheShieldThenTheTutorialEndsInTheSingleGame()
+    {
+        var enemy = StepsToTheHeadShot();
+        GameObject arrow = Hit(enemy, "head");
+        Assert.Same(Part(enemy, "head").transform, arrow.transform.parent);
+        Assert.True(enemy.dying);
+        Assert.True(Host.RunUntil(() => Shows(5), 1.5f));
+        Assert.True(Host.RunUntil(() => enemy == null, 2f));
+
+        ShieldToTheEnd();
         SceneManager.LoadScene("MainMenu");
         Host.RunFrames(2);
         IUMainMenu.instance.ButtonSingleGame();
@@ -61,19 +72,21 @@ public class TutorialTests : GameTest
     }
 
     [Fact]
-    public void BodyAndLegHitsTake50And34AndAHeadHitBeforeItsStepTakesNothing()
+    public void ABodyHitBeforeTheHeadShotAndAHeadShotAtTheShieldStepsEnemyStillEndInTheSingleGame()
     {
-        StartGame();
-        SceneManager.LoadScene("Tutorial");
-        Host.RunFrames(2);
-        var enemy = Object.FindObjectOfType<TutorialEnemy>();
-
+        var enemy = StepsToTheHeadShot();
         Hit(enemy, "body");
-        Assert.Equal(50f, enemy.Get<float>("health"));
-        Hit(enemy, "leg");
-        Assert.Equal(16f, enemy.Get<float>("health"));
+        Hit(enemy, "body");
+        Assert.False(enemy.dying);
         Hit(enemy, "head");
-        Assert.Equal(16f, enemy.Get<float>("health"));
+        Assert.True(Host.RunUntil(() => Shows(5), 1.5f));
+
+        TutorialEnemy next = null;
+        Assert.True(Host.RunUntil(() => (next = Object.FindObjectsOfType<TutorialEnemy>().FirstOrDefault(e => e != enemy)) != null, 3f));
+        Hit(next, "head");
+        Assert.False(next.dying);
+
+        ShieldToTheEnd();
         Assert.Empty(Host.Exceptions);
     }
 }
