@@ -56,9 +56,12 @@ public class EnemyBehaviour : MonoBehaviour
         if (dying)
             return;
 
-        // Also catches health burnt away by a flamed arrow.
+        // Also catches health burnt away by a flamed arrow. A dying enemy makes no new arrow.
         if (health <= 0)
+        {
             StartCoroutine(_Die());
+            return;
+        }
 
         // The next arrow is made as soon as the current one is thrown.
         if (activeEnemyArrow != null && activeEnemyArrow.GetComponent<EnemyArrowMovement>().isThrown)

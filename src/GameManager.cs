@@ -2389,8 +2389,14 @@ public class GameManager : SingletonBehaviour<GameManager>
 
         for (int i = 0; i < activeEnemies.Count; i++)
         {
-            var enSPI = activeEnemies[i].GetComponent<EnemyBehaviour>().SpawnPointIndex;
-            EncryptedPlayerPrefs.SetInt("StateEnemy" + i + "SPI", enSPI);
+            if (activeEnemies[i])
+            {
+                if (activeEnemies[i].GetComponent<EnemyBehaviour>())
+                {
+                    var enSPI = activeEnemies[i].GetComponent<EnemyBehaviour>().SpawnPointIndex;
+                    EncryptedPlayerPrefs.SetInt("StateEnemy" + i + "SPI", enSPI);
+                }
+            }
         }
 
         EncryptedPlayerPrefs.SetInt("StateNumOfEnemies", activeEnemies.Count);

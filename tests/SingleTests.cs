@@ -287,6 +287,42 @@ public class SingleTests : GameTest
     }
 
     [Fact]
+    public void HomeAfterAKillInAWaveOfTwoGoesToTheMenuAndTheNextMatchResumesScoreAndHealth()
+    {
+        // A match left at score 21, as Home writes it: the waves hold two enemies from there.
+        SingleScenes.Start(inv => { EncryptedPlayerPrefs.SetInt("StateReturn", 1); EncryptedPlayerPrefs.SetInt("StateScore", 21); });
+        Assert.Equal(2, SingleScenes.Enemies().Length);
+        Host.Trigger(SingleScenes.Shoot(), SingleScenes.Part(SingleScenes.Enemies()[0].gameObject, "head"));
+        Host.RunSeconds(2.1f);
+        Assert.Single(SingleScenes.Enemies());
+        int health = SingleScenes.Health;
+
+        UIMain.instance.ButtonPause();
+        UIMain.instance.ButtonPauseScreenHome();
+        Host.RunFrames(1);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        SingleScenes.Load();
+        Assert.Equal(22, Score);
+        Assert.Equal(health, SingleScenes.Health);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void AnEnemyKilledTheFrameAfterItThrewMakesNoNewArrow()
+    {
+        SingleScenes.Start();
+        EnemyBehaviour enemy = SingleScenes.Enemies()[0];
+        Collider2D mine = SingleScenes.Shoot();
+        GameObject thrown = enemy.Get<GameObject>("activeEnemyArrow");
+        Host.RunUntil(() => thrown.GetComponent<EnemyArrowMovement>().isThrown, 5f);
+        Host.Trigger(mine, SingleScenes.Part(enemy.gameObject, "head"));
+        Host.RunFrames(1);
+        Assert.DoesNotContain(Object.FindObjectsOfType<EnemyArrowMovement>(), a => a.EnemyGO == enemy.gameObject && !a.isThrown);
+        Host.RunSeconds(5f);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void ABatBitesAndFliesBackAndAnArrowKillsItWithoutScoreInEndlessMode()
     {
         SingleScenes.Start();
