@@ -195,6 +195,7 @@ public class ArrowMovementPhoton : Photon.MonoBehaviour
 
         Launch(dir * newForce, InventoryController.instance.CurrentArrow);
         photonView.RPC("Thrown", PhotonTargets.Others, transform.position, dir * newForce);
+        MultiGameContPhoton.instance.BowEmpty();
 
         if (InventoryController.instance.MultiPlayWithBot)
             BotController.instance.PlayerArrowThrown(dir);

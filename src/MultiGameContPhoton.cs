@@ -510,6 +510,23 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         }
     }
 
+    // After a throw: the stage-1 bow with the empty bow sprite, and the bow back to idle.
+    public void BowEmpty()
+    {
+        Destroy(playerBow);
+        playerBow = Instantiate(playerBowPrefabs[0]);
+        playerBow.transform.SetParent(player.transform);
+        playerBow.transform.localPosition = new Vector3(-.23f, .45f, -1f);
+        playerBow.GetComponent<SpriteRenderer>().sprite = emptyBow;
+        int n = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
+        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[n];
+        if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Flamed)
+            playerBow.transform.Find("Arrow").Find("fireAnim").gameObject.SetActive(true);
+        else if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Strong)
+            playerBow.transform.Find("Arrow").Find("strongAnim").gameObject.SetActive(true);
+        bowState = 0;
+    }
+
     public void BowPull1()
     {
         // Each pull stage replaces the whole bow object with a stage prefab. Because of that, the

@@ -52,6 +52,9 @@ public class DuelTests : GameTest
         Mouse(-3f, -0.5f, false);
         Vector2 velocity = arrow.GetComponent<Rigidbody2D>().velocity;
         Assert.True(arrow.isThrown && velocity.x > 0f && velocity.y > 0f);
+        // After the throw the bow is empty and idle, so the serializer sends 0.
+        Assert.Equal(0, Duel.BowState);
+        Assert.Same(Duel.Get<Sprite>("emptyBow"), Duel.Get<GameObject>("playerBow").GetComponent<SpriteRenderer>().sprite);
         return arrow;
     }
 
