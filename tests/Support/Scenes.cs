@@ -4,8 +4,11 @@ using UnityEngine.UI;
 /// <summary>Unity's part for the scenes the tests share: the objects a scene holds, their fields set.</summary>
 public static class Scenes
 {
+    // The time source and promo server the tests' splash points at: nothing in it, so no online time and no promo.
+    static readonly LocalServer server = new LocalServer();
+
     /// <summary>The splash scene: SplashScript and the controllers the game keeps across scenes (the start's).</summary>
-    public static void RegisterSplash() { StartScenes.RegisterSplash(); }
+    public static void RegisterSplash() { StartScenes.RegisterSplash(server.Url); }
 
     /// <summary>Starts the game from its first scene and runs it until the splash has loaded "MainMenu".</summary>
     public static void StartGame()
