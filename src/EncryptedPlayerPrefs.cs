@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public static class EncryptedPlayerPrefs
 {
-    private static readonly byte[] aesKey = SHA256.HashData(Encoding.UTF8.GetBytes("Archery.EncryptedPlayerPrefs.v1"));
+    private static readonly byte[] aesKey = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("Archery.EncryptedPlayerPrefs.v1"));
 
     public static int GetInt(string key, int defaultValue)
     {
@@ -50,7 +50,8 @@ public static class EncryptedPlayerPrefs
         using (Aes aes = Aes.Create())
         {
             aes.Key = aesKey;
-            byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(value), aes.IV);
+            byte[] plain = Encoding.UTF8.GetBytes(value);
+            byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
             byte[] stored = new byte[aes.IV.Length + cipher.Length];
             aes.IV.CopyTo(stored, 0);
             cipher.CopyTo(stored, aes.IV.Length);
@@ -67,10 +68,11 @@ public static class EncryptedPlayerPrefs
         byte[] stored = Convert.FromBase64String(PlayerPrefs.GetString(key, string.Empty));
         using (Aes aes = Aes.Create())
         {
-            aes.Key = aesKey;
             int ivLength = aes.IV.Length;
-            byte[] iv = stored.AsSpan(0, ivLength).ToArray();
-            return Encoding.UTF8.GetString(aes.DecryptCbc(stored.AsSpan(ivLength), iv));
+            byte[] iv = new byte[ivLength];
+            Array.Copy(stored, iv, ivLength);
+            ICryptoTransform decryptor = aes.CreateDecryptor(aesKey, iv);
+            return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(stored, ivLength, stored.Length - ivLength));
         }
     }
 }

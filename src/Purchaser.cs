@@ -67,7 +67,7 @@ public class Purchaser : SingletonBehaviour<Purchaser>
         BuyProduct("14000diamonds", 14000);
     }
 
-    // The store answers later; only a paid purchase gives anything.
+    // Only a purchase that the store answers as paid gives anything.
     private void BuyProduct(string productId, int diamondCount)
     {
         Billing.Purchase(productId, paid =>

@@ -194,7 +194,8 @@ public class CampaignTests : GameTest
     public void BackToTheMapMidLevelSavesTheCampaignAndTheLevelResumesIt()
     {
         Campaign(0, 2);
-        HeadShot();
+        // The wave's second enemy is killed: the first, left standing, is saved first.
+        Host.Trigger(SingleScenes.Shoot(), SingleScenes.Part(SingleScenes.Enemies()[1].gameObject, "head"));
         Host.Trigger(SingleScenes.EnemyArrow(), SingleScenes.Part(SingleScenes.Player, "body1"));
         int health = SingleScenes.Health;
         Assert.True(health < 100);
@@ -214,7 +215,7 @@ public class CampaignTests : GameTest
         Assert.Equal(health, SingleScenes.Health);
         Assert.Equal(1f, CampaignAManager.instance.Get<Slider>("progressSlider").value);
         Assert.Equal(2, SingleScenes.Enemies().Length);
-        Assert.Contains(spi, SingleScenes.Enemies().Select(e => e.SpawnPointIndex));
+        Assert.Equal(spi, SingleScenes.Enemies()[0].SpawnPointIndex);
         Assert.Empty(Host.Exceptions);
     }
 

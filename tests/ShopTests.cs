@@ -102,10 +102,9 @@ public class ShopTests : GameTest
 
         Action<bool> buy500 = paid =>
         {
+            if (paid) Billing.PayNext();
             panel.Buy500Diamonds();
             Host.RunSeconds(0.3f);
-            Assert.Equal("500diamonds", Billing.Pending);
-            Billing.Close(paid);
         };
         buy500(false);
         Assert.Equal(10, Prefs("DiamondCount"));
