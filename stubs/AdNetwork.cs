@@ -7,14 +7,13 @@ public static class AdNetwork
 {
     static Action<bool> closing;
 
-    public static bool BannerVisible { get; private set; }
     public static bool InterstitialReady;
     public static bool VideoReady;
     public static int AdsShown { get; private set; }
     public static bool Showing { get { return closing != null; } }
 
-    public static void ShowBanner() { BannerVisible = true; }
-    public static void HideBanner() { BannerVisible = false; }
+    public static void ShowBanner() { }
+    public static void HideBanner() { }
 
     /// <summary>Shows an interstitial if one is ready; onClosed runs when it is closed.</summary>
     public static bool ShowInterstitial(Action onClosed)
@@ -49,7 +48,7 @@ public static class AdNetwork
     internal static void Reset()
     {
         closing = null;
-        BannerVisible = InterstitialReady = VideoReady = false;
+        InterstitialReady = VideoReady = false;
         AdsShown = 0;
     }
 }

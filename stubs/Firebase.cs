@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Threading.Tasks;
 
 namespace Firebase.RemoteConfig
 {
@@ -22,22 +21,6 @@ namespace Firebase.RemoteConfig
         {
             string value;
             return defaults.TryGetValue(key, out value) ? new ConfigValue(value) : new ConfigValue(string.Empty);
-        }
-
-        public static Task FetchAsync()
-        {
-            return Task.CompletedTask;
-        }
-
-        public static Task FetchAsync(TimeSpan cacheExpiration)
-        {
-            return Task.CompletedTask;
-        }
-
-        // Nothing was fetched, so there is nothing to activate.
-        public static bool ActivateFetched()
-        {
-            return false;
         }
 
         internal static void Reset()
@@ -66,22 +49,7 @@ namespace Firebase.RemoteConfig
 
         public long LongValue => StringValue.Length == 0 ? 0 : long.Parse(StringValue, CultureInfo.InvariantCulture);
 
-        public double DoubleValue => StringValue.Length == 0 ? 0 : double.Parse(StringValue, CultureInfo.InvariantCulture);
-
-        public bool BooleanValue
-        {
-            get
-            {
-                switch (StringValue.ToLowerInvariant())
-                {
-                    case "1": case "true": case "t": case "yes": case "y": case "on":
-                        return true;
-                    case "": case "0": case "false": case "f": case "no": case "n": case "off":
-                        return false;
-                    default:
-                        throw new FormatException("Cannot convert \"" + StringValue + "\" to bool.");
-                }
-            }
-        }
+        // The game's defaults give "true" or "false"; an unknown key gives "".
+        public bool BooleanValue => StringValue == "true";
     }
 }

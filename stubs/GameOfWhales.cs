@@ -1,5 +1,5 @@
 // Plain stand-in for the Game of Whales SDK (offers service, old instance API): it holds no special offer unless a test
-// adds one with GameOfWhales.AddSpecialOffer; adding and removing raise the SDK's appeared / disappeared events.
+// adds one with GameOfWhales.AddSpecialOffer; removing one raises the SDK's disappeared event.
 using System;
 using System.Collections.Generic;
 
@@ -23,12 +23,10 @@ public class SpecialOffer
 
 public class GameOfWhales
 {
-    public delegate void SpecialOfferAppearedHandler(SpecialOffer offer);
     public delegate void SpecialOfferDisappearedHandler(SpecialOffer offer);
 
     public static GameOfWhales Instance { get; private set; } = new GameOfWhales();
 
-    public event SpecialOfferAppearedHandler OnSpecialOfferAppeared;
     public event SpecialOfferDisappearedHandler OnSpecialOfferDisappeared;
 
     private readonly Dictionary<string, SpecialOffer> offers = new Dictionary<string, SpecialOffer>();
@@ -44,7 +42,6 @@ public class GameOfWhales
     public static void AddSpecialOffer(SpecialOffer offer)
     {
         Instance.offers[offer.product] = offer;
-        Instance.OnSpecialOfferAppeared?.Invoke(offer);
     }
 
     // Test hook: the service withdraws the offer for a product id.

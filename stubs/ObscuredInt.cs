@@ -20,7 +20,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator int(ObscuredInt value) => value.Value;
 
         public static ObscuredInt operator ++(ObscuredInt input) => new ObscuredInt(input.Value + 1);
-        public static ObscuredInt operator --(ObscuredInt input) => new ObscuredInt(input.Value - 1);
 
         public bool Equals(ObscuredInt other) => Value == other.Value;
         public override bool Equals(object obj) => obj is ObscuredInt other && Equals(other);

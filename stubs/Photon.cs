@@ -1,7 +1,7 @@
 // Plain stand-in for Photon PUN classic (1.x): there is no server, only one local client that "connects", finds no
 // room to join at random, and creates and joins its own room, alone. Callbacks are delivered by name to the active
-// MonoBehaviours on a later frame, as PUN does, and held while isMessageQueueRunning is false. RPCs to All run
-// locally; RPCs to Others reach no one. OnPhotonSerializeView is never called: PUN sends no updates while alone in a room.
+// MonoBehaviours on a later frame, as PUN does, and held while isMessageQueueRunning is false. RPCs to Others reach
+// no one. OnPhotonSerializeView is never called: PUN sends no updates while alone in a room.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,41 +27,29 @@ public class PunRPC : Attribute
 
 public enum PhotonTargets
 {
-    All,
     Others,
-    MasterClient,
-    AllBuffered,
-    OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer
+    OthersBuffered
 }
 
 public struct PhotonMessageInfo
 {
 }
 
+// No stream is ever made: OnPhotonSerializeView is never called.
 public class PhotonStream
 {
-    private readonly List<object> data;
-    private int readIndex;
-
-    public PhotonStream(bool write, object[] incomingData)
+    public bool isWriting
     {
-        isWriting = write;
-        data = incomingData == null ? new List<object>() : new List<object>(incomingData);
+        get { return false; }
     }
-
-    public bool isWriting { get; private set; }
 
     public void SendNext(object obj)
     {
-        if (isWriting)
-            data.Add(obj);
     }
 
     public object ReceiveNext()
     {
-        return !isWriting && readIndex < data.Count ? data[readIndex++] : null;
+        return null;
     }
 }
 
@@ -72,43 +60,31 @@ public class PhotonPlayer
         IsLocal = isLocal;
     }
 
-    public int ID { get; internal set; } = -1;
-    public string NickName { get; set; } = string.Empty;
     public bool IsLocal { get; private set; }
 }
 
 public class TypedLobby
 {
-    public static readonly TypedLobby Default = new TypedLobby();
 }
 
 public class RoomOptions
 {
     public byte MaxPlayers;
-    public bool IsVisible = true;
-    public bool IsOpen = true;
 }
 
 public class Room
 {
-    internal Room(string name, RoomOptions options)
+    internal Room()
     {
-        Name = name;
-        MaxPlayers = options.MaxPlayers;
-        IsVisible = options.IsVisible;
-        IsOpen = options.IsOpen;
     }
 
-    public string Name { get; private set; }
     public int PlayerCount { get { return 1; } }
-    public byte MaxPlayers { get; set; }
-    public bool IsVisible { get; set; }
-    public bool IsOpen { get; set; }
+    public bool IsVisible { get; set; } = true;
+    public bool IsOpen { get; set; } = true;
 }
 
 public class PhotonView : UnityEngine.MonoBehaviour
 {
-    public int viewID;
     public PhotonPlayer owner;
 
     public bool isMine
@@ -121,20 +97,9 @@ public class PhotonView : UnityEngine.MonoBehaviour
         return component.GetComponent<PhotonView>();
     }
 
-    // The [PunRPC] methods of that name on this GameObject's behaviours run at once for All and MasterClient (this
-    // client is the master); no other client exists, so RPCs to Others reach no one.
+    // No other client exists, so RPCs to Others reach no one.
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        if (target == PhotonTargets.Others || target == PhotonTargets.OthersBuffered)
-            return;
-        object[] args = parameters ?? new object[0];
-        foreach (UnityEngine.MonoBehaviour mb in GetComponents<UnityEngine.MonoBehaviour>())
-        {
-            MethodInfo method = PhotonNetwork.FindMethods(mb.GetType(), methodName)
-                .FirstOrDefault(m => m.IsDefined(typeof(PunRPC), true) && PhotonNetwork.Fits(m, args));
-            if (method != null)
-                PhotonNetwork.Invoke(mb, method, args);
-        }
     }
 }
 
@@ -146,30 +111,20 @@ public static class PhotonNetwork
         private void Update()
         {
             for (int n = pending.Count; n > 0 && isMessageQueueRunning && pending.Count > 0; n--)
-            {
-                var message = pending.Dequeue();
-                SendMonoMessage(message.Key, message.Value);
-            }
+                SendMonoMessage(pending.Dequeue());
         }
     }
 
-    private static readonly Queue<KeyValuePair<string, object[]>> pending = new Queue<KeyValuePair<string, object[]>>();
+    private static readonly Queue<string> pending = new Queue<string>();
     private static Handler handler;
-    private static int lastViewSubId;
 
     public static bool connected { get; private set; }
     public static bool insideLobby { get; private set; }
     public static Room room { get; private set; }
     public static bool inRoom { get { return room != null; } }
-    public static PhotonPlayer player { get; private set; } = new PhotonPlayer(true);
+    public static PhotonPlayer player { get; } = new PhotonPlayer(true);
     public static bool isMessageQueueRunning = true;
     public static float BackgroundTimeout = 60f;
-
-    public static string playerName
-    {
-        get { return player.NickName; }
-        set { player.NickName = value; }
-    }
 
     // Connects to the (local) master server and, as autoJoinLobby does, joins the default lobby: OnJoinedLobby.
     public static bool ConnectUsingSettings(string gameVersion)
@@ -182,18 +137,13 @@ public static class PhotonNetwork
         return true;
     }
 
-    // No other client has a room, so a random join always fails: OnPhotonRandomJoinFailed(object[] codeAndMsg).
+    // No other client has a room, so a random join always fails: OnPhotonRandomJoinFailed.
     public static bool JoinRandomRoom()
     {
         if (!connected || inRoom)
             return false;
-        Post("OnPhotonRandomJoinFailed", new object[] { (short)32760, "No match found" });
+        Post("OnPhotonRandomJoinFailed");
         return true;
-    }
-
-    public static bool CreateRoom(string roomName)
-    {
-        return CreateRoom(roomName, new RoomOptions(), null);
     }
 
     // Creates the room and joins it as its only player and master client: OnCreatedRoom, then OnJoinedRoom.
@@ -201,9 +151,8 @@ public static class PhotonNetwork
     {
         if (!connected || inRoom)
             return false;
-        room = new Room(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions ?? new RoomOptions());
+        room = new Room();
         insideLobby = false;
-        player.ID = 1;
         Post("OnCreatedRoom");
         Post("OnJoinedRoom");
         return true;
@@ -215,58 +164,26 @@ public static class PhotonNetwork
         if (!inRoom)
             return false;
         room = null;
-        player.ID = -1;
         insideLobby = true;
         Post("OnLeftRoom");
         Post("OnJoinedLobby");
         return true;
     }
 
-    public static void Disconnect()
-    {
-        if (!connected)
-            return;
-        if (inRoom)
-            Post("OnLeftRoom");
-        room = null;
-        player.ID = -1;
-        connected = false;
-        insideLobby = false;
-        Post("OnDisconnectedFromPhoton");
-    }
-
-    // Instantiates Resources.Load<GameObject>(prefabName); its PhotonViews get new view ids and this client as owner.
+    // Instantiates Resources.Load<GameObject>(prefabName), in a room and with a PhotonView only; its PhotonViews get
+    // this client as owner.
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
     {
-        if (!inRoom)
-        {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room.");
+        GameObject prefab = inRoom ? Resources.Load<GameObject>(prefabName) : null;
+        if (prefab == null || prefab.GetComponent<PhotonView>() == null)
             return null;
-        }
-        GameObject prefab = Resources.Load<GameObject>(prefabName);
-        if (prefab == null)
-        {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder.");
-            return null;
-        }
-        if (prefab.GetComponent<PhotonView>() == null)
-        {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Prefab must have a PhotonView component.");
-            return null;
-        }
-        // As PUN does, the ids are set on the prefab's views for the copy to take them (so Awake sees them), then cleared.
+        // The owner is set on the prefab's views for the copy to take it (so Awake sees it), then cleared.
         PhotonView[] views = prefab.GetComponentsInChildren<PhotonView>(true);
         foreach (PhotonView view in views)
-        {
-            view.viewID = player.ID * 1000 + ++lastViewSubId;
             view.owner = player;
-        }
         GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
         foreach (PhotonView view in views)
-        {
-            view.viewID = 0;
             view.owner = null;
-        }
         return go;
     }
 
@@ -282,16 +199,14 @@ public static class PhotonNetwork
         if (handler != null)
             UnityEngine.Object.Destroy(handler.gameObject);
         handler = null;
-        lastViewSubId = 0;
         connected = false;
         insideLobby = false;
         room = null;
-        player = new PhotonPlayer(true);
         isMessageQueueRunning = true;
         BackgroundTimeout = 60f;
     }
 
-    private static void Post(string callback, params object[] args)
+    private static void Post(string callback)
     {
         if (handler == null)
         {
@@ -299,11 +214,12 @@ public static class PhotonNetwork
             UnityEngine.Object.DontDestroyOnLoad(go);
             handler = go.AddComponent<Handler>();
         }
-        pending.Enqueue(new KeyValuePair<string, object[]>(callback, args));
+        pending.Enqueue(callback);
     }
 
-    // Calls the callback on every active MonoBehaviour that has a method of that name, as PUN's SendMonoMessage does.
-    private static void SendMonoMessage(string callback, object[] args)
+    // Calls the callback on every active MonoBehaviour that has a method of that name and no parameters, as PUN's
+    // SendMonoMessage does.
+    private static void SendMonoMessage(string callback)
     {
         foreach (UnityEngine.MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>())
         {
@@ -311,13 +227,8 @@ public static class PhotonNetwork
                 continue;
             foreach (MethodInfo method in FindMethods(mb.GetType(), callback))
             {
-                ParameterInfo[] ps = method.GetParameters();
-                if (ps.Length == 0)
+                if (method.GetParameters().Length == 0)
                     Invoke(mb, method, new object[0]);
-                else if (ps.Length == 1 && ps[0].ParameterType == typeof(object[]) && !Fits(method, args))
-                    Invoke(mb, method, new object[] { args });
-                else if (Fits(method, args))
-                    Invoke(mb, method, args);
             }
         }
     }
@@ -335,19 +246,6 @@ public static class PhotonNetwork
             }
         }
         return found;
-    }
-
-    internal static bool Fits(MethodInfo method, object[] args)
-    {
-        ParameterInfo[] ps = method.GetParameters();
-        if (ps.Length != args.Length)
-            return false;
-        for (int i = 0; i < ps.Length; i++)
-        {
-            if (args[i] == null ? ps[i].ParameterType.IsValueType : !ps[i].ParameterType.IsInstanceOfType(args[i]))
-                return false;
-        }
-        return true;
     }
 
     internal static void Invoke(UnityEngine.MonoBehaviour mb, MethodInfo method, object[] args)

@@ -61,7 +61,6 @@ namespace Assets.SimpleAndroidNotifications
         public static readonly List<NotificationParams> Scheduled = new List<NotificationParams>();
         // Notifications dropped by CancelAll, in the order they had been scheduled.
         public static readonly List<NotificationParams> Cancelled = new List<NotificationParams>();
-        public static int CancelAllCount { get; private set; }
 
         public static int SendCustom(NotificationParams notificationParams)
         {
@@ -95,17 +94,15 @@ namespace Assets.SimpleAndroidNotifications
 
         public static void CancelAll()
         {
-            CancelAllCount++;
             Cancelled.AddRange(Scheduled);
             Scheduled.Clear();
         }
 
-        // Clears the device: scheduled and cancelled lists, the CancelAll count and the id counter.
+        // Clears the device: scheduled and cancelled lists and the id counter.
         internal static void Reset()
         {
             Scheduled.Clear();
             Cancelled.Clear();
-            CancelAllCount = 0;
             NotificationIdHandler.Reset();
         }
     }

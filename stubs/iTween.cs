@@ -10,7 +10,6 @@ public class iTween : MonoBehaviour
     public enum EaseType
     {
         easeOutCubic,
-        easeOutExpo,
         linear
     }
 
@@ -18,7 +17,6 @@ public class iTween : MonoBehaviour
     {
         public GameObject target;
         public float time = 1f;
-        public float delay;
         public float elapsed;
         public bool started;
 
@@ -30,13 +28,6 @@ public class iTween : MonoBehaviour
         {
             if (target == null)
                 return false;
-            if (delay > 0f)
-            {
-                delay -= dt;
-                if (delay > 0f)
-                    return true;
-                dt = -delay;
-            }
             if (!started)
             {
                 started = true;
@@ -49,11 +40,11 @@ public class iTween : MonoBehaviour
         }
     }
 
-    // Moves the world position to "position", or changes only the axes given as "x", "y", "z".
+    // Moves the world position's y to "y".
     private class MoveTween : Tween
     {
         public Hashtable args;
-        public EaseType ease = EaseType.easeOutExpo;
+        public EaseType ease;
         private Vector3 from, to;
 
         public override void Begin()
@@ -62,14 +53,7 @@ public class iTween : MonoBehaviour
             tweens.RemoveAll(t => t != this && t is MoveTween && t.target == target && t.started);
             from = target.transform.position;
             to = from;
-            if (args.Contains("position"))
-            {
-                object p = args["position"];
-                to = p is Transform tr ? tr.position : (Vector3)p;
-            }
-            if (args.Contains("x")) to.x = Convert.ToSingle(args["x"]);
             if (args.Contains("y")) to.y = Convert.ToSingle(args["y"]);
-            if (args.Contains("z")) to.z = Convert.ToSingle(args["z"]);
         }
 
         public override void Apply(float ratio)
@@ -115,11 +99,6 @@ public class iTween : MonoBehaviour
 
     public static Hashtable Hash(params object[] args)
     {
-        if (args.Length % 2 != 0)
-        {
-            Debug.LogError("Tween Error: Hash requires an even number of arguments!");
-            return null;
-        }
         var table = new Hashtable(args.Length / 2);
         for (int i = 0; i < args.Length; i += 2)
             table.Add(args[i], args[i + 1]);
@@ -131,12 +110,7 @@ public class iTween : MonoBehaviour
         args = Clean(args);
         var tween = new MoveTween { target = target, args = args };
         if (args.Contains("time")) tween.time = Convert.ToSingle(args["time"]);
-        if (args.Contains("delay")) tween.delay = Convert.ToSingle(args["delay"]);
-        if (args.Contains("easetype"))
-        {
-            object e = args["easetype"];
-            tween.ease = e is EaseType type ? type : (EaseType)Enum.Parse(typeof(EaseType), e.ToString(), true);
-        }
+        if (args.Contains("easetype")) tween.ease = (EaseType)args["easetype"];
         Add(tween);
     }
 
@@ -172,8 +146,6 @@ public class iTween : MonoBehaviour
             case EaseType.easeOutCubic:
                 t -= 1f;
                 return t * t * t + 1f;
-            case EaseType.easeOutExpo:
-                return 1f - Mathf.Pow(2f, -10f * t);
             default:
                 return t;
         }

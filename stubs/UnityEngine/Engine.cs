@@ -14,11 +14,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float fixedTime { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - Host.levelLoadTime; } }
         public static int frameCount { get; internal set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
@@ -55,7 +51,6 @@ namespace UnityEngine
         static List<Component> deferred;
         static string pendingScene;
         static float fixedAccumulator;
-        internal static float levelLoadTime;
         internal static Scene activeScene;
 
         /// <summary>Seconds of unscaled time that one frame takes.</summary>
@@ -74,11 +69,10 @@ namespace UnityEngine
             deferred = null;
             pendingScene = null;
             fixedAccumulator = 0f;
-            levelLoadTime = 0f;
             activeScene = new Scene("");
             SceneManager.Clear();
             Exceptions.Clear();
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.fixedTime = 0f;
+            Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;
             PlayerPrefs.Reset();
@@ -89,7 +83,6 @@ namespace UnityEngine
             AndroidJavaObject.Reset();
             Physics2D.Reset();
             Physics.Reset();
-            EventSystems.EventSystem.Reset();
             AdNetwork.Reset();
             Billing.Reset();
             LeanTween.Reset();
@@ -114,7 +107,6 @@ namespace UnityEngine
             resources[path] = prefab;
             return prefab;
         }
-        public static void RegisterResource(string path, Object asset) { resources[path] = asset; }
         public static void RegisterScene(string name, Action build) { sceneBuilders[name] = build; }
 
         /// <summary>Builds objects as a scene does: Awake and OnEnable run once the build is over, fields already set.</summary>
@@ -194,14 +186,6 @@ namespace UnityEngine
                     if (mb.enabled && !mb.destroyed) Call(mb, "OnTriggerEnter2D", new object[] { other });
         }
 
-        /// <summary>The application is sent to the background (true) or comes back (false).</summary>
-        public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
-
-        static void Broadcast(string message, params object[] args)
-        {
-            foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled) Call(mb, message, args);
-        }
-
         internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(go => !go.destroyed).ToList(); }
         static List<MonoBehaviour> Behaviours()
         {
@@ -213,8 +197,6 @@ namespace UnityEngine
         {
             if (pendingScene != null) LoadPending();
             Time.frameCount++;
-            Time.unscaledDeltaTime = FrameTime;
-            Time.unscaledTime += FrameTime;
             Time.realtimeSinceStartup += FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.time += Time.deltaTime;
@@ -226,7 +208,6 @@ namespace UnityEngine
             while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 float saved = Time.deltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled) Call(mb, "FixedUpdate", null);
@@ -400,7 +381,6 @@ namespace UnityEngine
                 DestroyNow(go);
             Scene previous = activeScene;
             activeScene = new Scene(name);
-            levelLoadTime = Time.time;
             SceneManager.RaiseChanged(previous, activeScene);
             if (sceneBuilders.TryGetValue(name, out Action build)) Build(build);
         }
@@ -435,7 +415,7 @@ namespace UnityEngine
 
         static GameObject CopyObject(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(source.name) { tag = source.tag };
             copy.activeSelfField = source.activeSelfField;
             if (source.transform is RectTransform) copy.UseRectTransform();
             map[source] = copy;
@@ -512,10 +492,7 @@ namespace UnityEngine.SceneManagement
     {
         public Scene(string name) { this.name = name; }
         public string name { get; }
-        public bool IsValid() { return !string.IsNullOrEmpty(name); }
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {

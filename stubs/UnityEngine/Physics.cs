@@ -5,15 +5,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum RigidbodyType2D { Dynamic, Kinematic }
 
-    public enum ForceMode2D { Force, Impulse }
+    public enum ForceMode2D { Force }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
         public float mass = 1f;
-        public float gravityScale = 1f;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         Vector2 force;
 
@@ -23,20 +22,17 @@ namespace UnityEngine
             set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         }
 
-        // Force is applied over the next fixed step (velocity changes by force * step / mass); Impulse at once.
+        // Force is applied over the next fixed step (velocity changes by force * step / mass).
         public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
-            if (bodyType != RigidbodyType2D.Dynamic) return;
-            if (mode == ForceMode2D.Impulse) velocity += force / mass;
-            else this.force += force;
+            if (bodyType == RigidbodyType2D.Dynamic) this.force += force;
         }
 
         internal override void EngineFixedStep(float dt)
         {
-            if (bodyType == RigidbodyType2D.Static) return;
             if (bodyType == RigidbodyType2D.Dynamic)
-                velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
+                velocity += (Physics2D.gravity + force / mass) * dt;
             force = Vector2.zero;
             transform.position += (Vector3)(velocity * dt);
         }

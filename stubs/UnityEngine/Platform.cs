@@ -2,7 +2,6 @@
 // the Android Java bridge and WWW): a plain stand-in; the device is replaced by state the host can set and read.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -17,30 +16,18 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
+        // The screen size in pixels, landscape.
+        public static int width { get; } = 1920;
+        public static int height { get; } = 1080;
         public static int sleepTimeout = SleepTimeout.SystemSetting;
 
-        // Host: the screen size in pixels (landscape 1920x1080 by default).
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
-
-        internal static void Reset()
-        {
-            width = 1920;
-            height = 1080;
-            sleepTimeout = SleepTimeout.SystemSetting;
-        }
+        internal static void Reset() { sleepTimeout = SleepTimeout.SystemSetting; }
     }
 
     // An orthographic camera looking down +z; screen pixels (0,0) bottom-left to (Screen.width, Screen.height).
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -104,19 +91,11 @@ namespace UnityEngine
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
-        public static void Save() { }
 
         public static void SetInt(string key, int value) { values[key] = value; }
         public static int GetInt(string key, int defaultValue = 0)
         {
             return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        }
-        public static void SetFloat(string key, float value) { values[key] = value; }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         }
         public static void SetString(string key, string value) { values[key] = value; }
         public static string GetString(string key, string defaultValue = "")
@@ -133,7 +112,6 @@ namespace UnityEngine
         static bool On { get { return !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_STUB_LOG")); } }
 
         public static void Log(object message) { if (On) Console.WriteLine(message); }
-        public static void LogWarning(object message) { if (On) Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { if (On) Console.Error.WriteLine("Error: " + message); }
     }
 
@@ -143,60 +121,42 @@ namespace UnityEngine
     {
         // Host: packages "installed" on the device.
         public static readonly HashSet<string> InstalledPackages = new HashSet<string>();
-        // Host: every method called through the bridge, as "class.method".
-        public static readonly List<string> Calls = new List<string>();
-
-        readonly string className;
-
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-
-        public void Call(string methodName, params object[] args) { Calls.Add(className + "." + methodName); }
 
         public T Call<T>(string methodName, params object[] args)
         {
-            Calls.Add(className + "." + methodName);
             if (typeof(T) != typeof(AndroidJavaObject)) return default(T);
             if (methodName == "getLaunchIntentForPackage" && !(args.Length > 0 && InstalledPackages.Contains(args[0] as string)))
                 return default(T);
-            return (T)(object)new AndroidJavaObject(methodName);
+            return (T)(object)new AndroidJavaObject();
         }
 
         public T GetStatic<T>(string fieldName)
         {
             if (typeof(T) != typeof(AndroidJavaObject)) return default(T);
-            return (T)(object)new AndroidJavaObject(fieldName);
+            return (T)(object)new AndroidJavaObject();
         }
 
-        internal static void Reset()
-        {
-            InstalledPackages.Clear();
-            Calls.Clear();
-        }
+        internal static void Reset() { InstalledPackages.Clear(); }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(className) { }
+        public AndroidJavaClass(string className) { }
     }
 
-    // A real HTTP GET (or a file:// read), waited for as a coroutine yield.
+    // A real HTTP GET, waited for as a coroutine yield.
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient();
 
         readonly Task<(byte[] data, string error)> request;
 
-        public WWW(string url)
-        {
-            this.url = url;
-            request = Fetch(url);
-        }
+        public WWW(string url) { request = Fetch(url); }
 
         static async Task<(byte[], string)> Fetch(string url)
         {
             try
             {
-                if (url.StartsWith("file://")) return (File.ReadAllBytes(new Uri(url).LocalPath), null);
                 using (HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false))
                 {
                     byte[] data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
@@ -211,7 +171,6 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return request.IsCompleted; } }
         public override bool keepWaiting { get { return !isDone; } }
 

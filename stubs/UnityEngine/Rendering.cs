@@ -1,10 +1,8 @@
 // Stand-in for the Unity engine's rendering and animation types (Sprite, Texture2D, Material, Font, renderers,
-// TextMesh, Animator): nothing is drawn; each keeps the values set on it so a test can read them.
-using System.Collections.Generic;
-
+// TextMesh, Animator): nothing is drawn; most keep the values set on them so a test can read them.
 namespace UnityEngine
 {
-    public enum TextureFormat { RGBA32 = 4, DXT1 = 10 }
+    public enum TextureFormat { DXT1 }
 
     public class Texture : Object
     {
@@ -57,15 +55,10 @@ namespace UnityEngine
         public Vector2 mainTextureScale = new Vector2(1f, 1f);
     }
 
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public class Font : Object { }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         Material materialField;
 
         // As in Unity, reading material never gives null: a renderer without one gets its own.
@@ -87,56 +80,23 @@ namespace UnityEngine
         Vector3[] positions = new Vector3[2];
 
         public bool useWorldSpace = true;
-        public float startWidth = 1f, endWidth = 1f;
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { System.Array.Resize(ref positions, value); }
-        }
-
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetVertexCount(int count) { positionCount = count; }
+        public void SetWidth(float start, float end) { }
+        public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions[index]; }
     }
 
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
     }
 
     public struct AnimatorStateInfo { }
 
-    // Keeps the state asked for (Play) and the parameters and triggers set; there is no state machine.
+    // There is no state machine: a trigger set changes nothing.
     public class Animator : Behaviour
     {
-        public float speed = 1f;
-        // Host: the last state passed to Play, and every trigger set, in order.
-        public string PlayedState { get; private set; }
-        public readonly List<string> Triggers = new List<string>();
-        readonly List<KeyValuePair<string, object>> parameters = new List<KeyValuePair<string, object>>();
-
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { PlayedState = stateName; }
-        public void SetTrigger(string name) { Triggers.Add(name); }
-        public void SetBool(string name, bool value) { Set(name, value); }
-        public bool GetBool(string name) { return Get<bool>(name); }
-        public void SetInteger(string name, int value) { Set(name, value); }
-        public int GetInteger(string name) { return Get<int>(name); }
-        public void SetFloat(string name, float value) { Set(name, value); }
-        public float GetFloat(string name) { return Get<float>(name); }
-
-        void Set(string name, object value)
-        {
-            parameters.RemoveAll(p => p.Key == name);
-            parameters.Add(new KeyValuePair<string, object>(name, value));
-        }
-        T Get<T>(string name)
-        {
-            foreach (var p in parameters) if (p.Key == name && p.Value is T v) return v;
-            return default(T);
-        }
+        public void SetTrigger(string name) { }
     }
 
     public abstract class StateMachineBehaviour : Object

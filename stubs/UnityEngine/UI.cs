@@ -1,38 +1,14 @@
 // Stand-in for Unity's UI (UnityEngine.UI), its events (UnityEngine.Events) and its event system
-// (UnityEngine.EventSystems): widgets keep their values and fire their events; nothing is drawn or hit-tested.
+// (UnityEngine.EventSystems): widgets keep their values; nothing is drawn or hit-tested.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public class UnityEvent
-    {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-        public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
-    }
-
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0); }
-    }
 }
 
 namespace UnityEngine.UI
 {
-    using UnityEngine.Events;
-
     [RequireComponent(typeof(RectTransform))]
     public class Graphic : Behaviour
     {
@@ -51,41 +27,22 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class Selectable : Behaviour
-    {
-        public bool interactable = true;
-    }
+    public class Selectable : Behaviour { }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
+        float maxField = 1f, valueField;
 
-        float minField, maxField = 1f, valueField;
-        public SliderEvent onValueChanged = new SliderEvent();
-
-        public float minValue { get { return minField; } set { minField = value; Set(valueField); } }
         public float maxValue { get { return maxField; } set { maxField = value; Set(valueField); } }
-        // Kept within [minValue, maxValue]; a change fires onValueChanged.
+        // Kept within [0, maxValue].
         public float value { get { return valueField; } set { Set(value); } }
 
-        void Set(float input)
-        {
-            float clamped = Mathf.Clamp(input, minField, maxField);
-            if (clamped == valueField) return;
-            valueField = clamped;
-            onValueChanged.Invoke(valueField);
-        }
+        void Set(float input) { valueField = Mathf.Clamp(input, 0f, maxField); }
     }
 
     public class Dropdown : Selectable
@@ -93,20 +50,14 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text;
-            public Sprite image;
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
-
-        public class DropdownEvent : UnityEvent<int> { }
 
         int valueField;
         public List<OptionData> options = new List<OptionData>();
         public Text captionText;
-        public DropdownEvent onValueChanged = new DropdownEvent();
 
-        // As in Unity: kept within the options, ignored when there are none; a change shows the new option and
-        // fires onValueChanged.
+        // As in Unity: kept within the options, ignored when there are none; a change shows the new option.
         public int value
         {
             get { return valueField; }
@@ -115,7 +66,6 @@ namespace UnityEngine.UI
                 if (value == valueField || options.Count == 0) return;
                 valueField = Mathf.Clamp(value, 0, options.Count - 1);
                 RefreshShownValue();
-                onValueChanged.Invoke(valueField);
             }
         }
 
@@ -133,33 +83,13 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.EventSystems
 {
-    // Answers whether a pointer is over a UI object from a flag the host sets (no hit test is made).
+    // No hit test is made: no pointer is ever over a UI object.
     public class EventSystem
     {
-        static EventSystem instance;
-        static readonly HashSet<int> pointersOverUI = new HashSet<int>();
-
-        public static EventSystem current
-        {
-            get { return instance ?? (instance = new EventSystem()); }
-            set { instance = value; }
-        }
+        public static EventSystem current { get; } = new EventSystem();
 
         // pointerId -1 is the mouse; a touch uses its fingerId.
         public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-        public bool IsPointerOverGameObject(int pointerId) { return pointersOverUI.Contains(pointerId); }
-
-        // Host: the mouse (-1) or a finger is over (or off) a UI object.
-        public static void SetPointerOverGameObject(bool over, int pointerId = -1)
-        {
-            if (over) pointersOverUI.Add(pointerId);
-            else pointersOverUI.Remove(pointerId);
-        }
-
-        internal static void Reset()
-        {
-            instance = null;
-            pointersOverUI.Clear();
-        }
+        public bool IsPointerOverGameObject(int pointerId) { return false; }
     }
 }
