@@ -112,6 +112,7 @@ public class ArrowMovement : MonoBehaviour
 				        		{
 				        			touchEndPos = new Vector3(touchPos.x, touchPos.y, 0);
 				        			ThrowArrow();
+				        			break;
 							    }
 							    else if (!GameManager.instance.IsGameOver)
 							    {
@@ -127,6 +128,7 @@ public class ArrowMovement : MonoBehaviour
 							}
 							
 							touchEndPos = new Vector3(touchPos.x, touchPos.y, 0);
+							touchPressure = touches[i].pressure;
 							// The aim points from the current finger back to the start, opposite
 							// the drag. Only forward (positive x) directions are kept, so the
 							// arrow never turns backward.
@@ -209,6 +211,8 @@ public class ArrowMovement : MonoBehaviour
 				    else if (Input.GetMouseButton(0) && mousePos.x < 0 && !inCorner)
 				    {
 				        touchEndPos = new Vector3(mousePos.x, mousePos.y, 0);
+				        if (Input.touchCount > 0)
+				        	touchPressure = Input.GetTouch(0).pressure;
 				    	Vector3 dir = (touchStartPos - touchEndPos).normalized;
 				    	if (dir.x > 0f)
 				    	{
@@ -480,17 +484,17 @@ public class ArrowMovement : MonoBehaviour
 
 	    public void ThrowArrowChukonu(float speed, float waitTime)
     	{
-	        StartCoroutine(_ThrowArrowChu(waitTime));
+	        StartCoroutine(_ThrowArrowChu(speed, waitTime));
 	    }
 
-	    private IEnumerator _ThrowArrowChu(float waitTime)
+	    private IEnumerator _ThrowArrowChu(float speed, float waitTime)
 	    {
 	        yield return new WaitForSeconds(waitTime);
 			
 			var dir = transform.right;
 	        
 	        rigidBody.isKinematic = false;
-	        rigidBody.AddForce(dir * maxSpeed, ForceMode2D.Force);
+	        rigidBody.AddForce(dir * speed, ForceMode2D.Force);
 	        isThrown = true;
 
 	        LeanTween.alpha(gameObject, 1, 0);
@@ -547,6 +551,7 @@ public class ArrowMovement : MonoBehaviour
 				// Unity's null check skips lines already destroyed elsewhere.
 				if (lrList[j])
 				{
+		        	Destroy(lrList[j].material);
 		        	Destroy(lrList[j].gameObject);
 				}
 			}

@@ -75,6 +75,8 @@ public class ArrowMovementPhoton : Photon.MonoBehaviour
                 if (!InAimArea(touchPos))
                     continue;
 
+                if (isThrown)
+                    break;
                 if (touches[i].phase == TouchPhase.Began)
                     touchStartPos = new Vector3(touchPos.x, touchPos.y, 0);
                 else if (touches[i].phase == TouchPhase.Ended && !UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(touches[i].fingerId))

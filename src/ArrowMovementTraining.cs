@@ -106,6 +106,7 @@ public class ArrowMovementTraining : MonoBehaviour
                         {
                             touchEndPos = new Vector3(touchPos.x, touchPos.y, 0);
                             ThrowArrow();
+                            break;
                         }
                         else
                         {
@@ -432,14 +433,15 @@ public class ArrowMovementTraining : MonoBehaviour
     }
 
     /// <summary>
-    /// Delayed launch for Chukonu clones: waits, then fires along the clone's facing at maxSpeed.
+    /// Delayed launch for Chukonu clones: waits, then fires along the clone's facing at the speed
+    /// it was given.
     /// </summary>
-    IEnumerator _ThrowArrowChu(float waitTime)
+    IEnumerator _ThrowArrowChu(float speed, float waitTime)
     {
         yield return new WaitForSeconds(waitTime);
         Vector3 dir = transform.right;
         rigidBody.isKinematic = false;
-        rigidBody.AddForce(dir * maxSpeed, ForceMode2D.Force);
+        rigidBody.AddForce(dir * speed, ForceMode2D.Force);
 
         isThrown = true;
         LeanTween.alpha(gameObject, 1, 0f);
@@ -447,7 +449,7 @@ public class ArrowMovementTraining : MonoBehaviour
 
     public void ThrowArrowChukonu(float speed, float waitTime)
     {
-        StartCoroutine(_ThrowArrowChu(waitTime));
+        StartCoroutine(_ThrowArrowChu(speed, waitTime));
     }
     /// <summary>
     /// Position at time t under constant acceleration: start + v·t + g·t²/2.
@@ -493,6 +495,7 @@ public class ArrowMovementTraining : MonoBehaviour
     {
         for (int i = 0; i < lrList.Count; i++)
         {
+            Destroy(lrList[i].material);
             Destroy(lrList[i].gameObject);
         }
     }

@@ -16,9 +16,9 @@ public class ArrowRotationMM : MonoBehaviour {
 		// Skipped for kinematic or resting bodies, since a zero velocity gives no direction to
 		// look along.
 		if ( !rigidBody.isKinematic && rigidBody.velocity != Vector2.zero ) {
-			Quaternion newRot = Quaternion.LookRotation(rigidBody.velocity, transform.TransformDirection(Vector3.up));
-			// Only the z and w parts are kept so the arrow turns in the 2D plane alone.
-			transform.rotation = new Quaternion(0, 0, newRot.z, newRot.w);
+			// A turn about z alone keeps the arrow in the 2D plane, its right side along the
+			// velocity whether it flies right or left.
+			transform.rotation = Quaternion.FromToRotation(Vector3.right, rigidBody.velocity);
 		}
 	}
 }

@@ -24,6 +24,8 @@ public class DragonBehaviour : MonoBehaviour
     private Animator animator;
     private UnityArmatureComponent armatureComponent;
     private bool dbAnimStop = false;
+    // The running cycle and hit reaction, so a hit ends the ones it interrupts.
+    private Coroutine dbAnim, dbHit;
 
     void Start()
     {
@@ -35,7 +37,7 @@ public class DragonBehaviour : MonoBehaviour
         armatureComponent = UnityFactory.factory.BuildArmatureComponent("Armature");
         armatureComponent.transform.localPosition = new Vector3(-0.2f, -2.8f, 0.0f);
 
-        StartCoroutine(_PlayDragonBonesAnim());
+        dbAnim = StartCoroutine(_PlayDragonBonesAnim());
 
         Vector3 healthBarPosition = Camera.main.WorldToScreenPoint(new Vector3(transform.position.x + 0.5f, transform.position.y + 3f, transform.position.z));
         healthSliderGO = Instantiate(healthSliderPrefab, healthBarPosition, Quaternion.identity);
@@ -72,12 +74,13 @@ public class DragonBehaviour : MonoBehaviour
 
     public void PlayDragonAnim()
     {
-        StartCoroutine(_PlayDragonBonesAnim());
+        dbAnim = StartCoroutine(_PlayDragonBonesAnim());
     }
 
     /// <summary>
     /// Runs the A-B, B, B-D, D, D-A cycle, checking stop, dying and the IAP panel before every
-    /// stage so a hit, death or open panel ends the loop at the next stage boundary.
+    /// stage so a death or open panel ends the loop at the next stage boundary (a hit ends it at
+    /// once).
     /// </summary>
     IEnumerator _PlayDragonBonesAnim()
     {
@@ -122,12 +125,14 @@ public class DragonBehaviour : MonoBehaviour
     }
 
     /// <summary>
-    /// Hit reaction: setting dbAnimStop first breaks the main cycle and any running flame burst;
-    /// the cycle restarts only if the dragon is still alive after C.
+    /// Hit reaction: the main cycle ends here, and setting dbAnimStop breaks any running flame
+    /// burst; the cycle restarts only if the dragon is still alive after C.
     /// </summary>
     IEnumerator _PlayDragonBonesHit()
     {
         dbAnimStop = true;
+        if (dbAnim != null)
+            StopCoroutine(dbAnim);
 
         if (dying)
             yield break;
@@ -149,7 +154,7 @@ public class DragonBehaviour : MonoBehaviour
         if (dying)
             yield break;
         dbAnimStop = false;
-        StartCoroutine(_PlayDragonBonesAnim());
+        dbAnim = StartCoroutine(_PlayDragonBonesAnim());
     }
 
     /// <summary>
@@ -221,7 +226,10 @@ public class DragonBehaviour : MonoBehaviour
         // Dragon not dead
         if (health > 0)
         {
-            StartCoroutine(_PlayDragonBonesHit());
+            // A reaction still playing gives way to this one.
+            if (dbHit != null)
+                StopCoroutine(dbHit);
+            dbHit = StartCoroutine(_PlayDragonBonesHit());
         }
     }
 
@@ -243,9 +251,8 @@ public class DragonBehaviour : MonoBehaviour
         Destroy(healthSliderGO);
         yield return new WaitForSeconds(0f);
         StartCoroutine(_PlayDragonBonesDie());
-        // Waits for C plus E plus 0.3 s; when death entered through B-E, this uses C's length, not
-        // B-E's.
-        yield return new WaitForSeconds(armatureComponent.animation.animations["C"].duration + armatureComponent.animation.animations["E"].duration + 0.3f);
+        // Waits for the death entry just played (C or B-E) plus E plus 0.3 s.
+        yield return new WaitForSeconds(armatureComponent.animation.animations[armatureComponent.animation.lastAnimationName].duration + armatureComponent.animation.animations["E"].duration + 0.3f);
         armatureComponent.Dispose(true);
         Destroy(gameObject);
     }

@@ -13,9 +13,7 @@ public class DragonFlameMovement : MonoBehaviour
     private void Start()
     {
         float power = 500f;
-        // The force uses a fixed vector, not Direction, so the value set by the dragon does not
-        // change the flight path.
-        GetComponent<Rigidbody2D>().AddForce(new Vector2(-0.5f, -0.3f) * power, ForceMode2D.Force);
+        GetComponent<Rigidbody2D>().AddForce(direction * power, ForceMode2D.Force);
 
         LeanTween.scale(gameObject, new Vector3(3f, 3f, 1f), 3f);
         // Flames remove themselves after 10 s, whether or not they hit anything.

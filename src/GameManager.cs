@@ -1033,8 +1033,10 @@ public class GameManager : SingletonBehaviour<GameManager>
     IEnumerator _SadakAnimation()
     {
         int bowId = (int)InventoryController.instance.CurrentBow;
-        // pstart is a field so _GameOver can destroy it mid-animation.
+        // pstart is a field so _GameOver can destroy it mid-animation; each animation destroys
+        // its own, as a later one may have replaced the field.
         pstart = Instantiate(playerStartArrow);
+        GameObject start = pstart;
         var arr = pstart.transform.Find("arrow").GetComponent<SpriteRenderer>();
         arr.sprite = arrowUpSprites[bowId];
 
@@ -1045,7 +1047,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 
         yield return new WaitForSeconds(arrowStartAnimTime);
 
-        Destroy(pstart);
+        Destroy(start);
 
         if (!isGameOver) //player died, ignore the rest
         {

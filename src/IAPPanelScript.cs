@@ -92,9 +92,8 @@ public class IAPPanelScript : MonoBehaviour {
 				specialOfferRemainingTimes[i] = specialOfferRemainingTimes[i].Subtract(System.TimeSpan.FromSeconds(Time.deltaTime));
 				double seconds = specialOfferRemainingTimes[i].TotalSeconds;
 				System.TimeSpan tSpan = System.TimeSpan.FromSeconds(seconds);
-				// Only hours, minutes and seconds are shown, so an offer with more than a day left
-				// drops the days: 1 day 2 h reads 02:00:00.
-				specialOfferTimerTexts[i].text = string.Format("{0:D2}:{1:D2}:{2:D2}", tSpan.Hours, tSpan.Minutes, tSpan.Seconds);
+				// Whole hours, minutes and seconds are shown: 1 day 2 h reads 26:00:00.
+				specialOfferTimerTexts[i].text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)tSpan.TotalHours, tSpan.Minutes, tSpan.Seconds);
 
 				// Once the time hits zero or below, both the timer and the bonus label are hidden,
 				// which also stops further countdown.
@@ -135,7 +134,7 @@ public class IAPPanelScript : MonoBehaviour {
 					specialOfferRemainingTimes[i] = timeDif;
 
 					specialOfferTimerTexts[i].transform.parent.gameObject.SetActive(true);
-					specialOfferTimerTexts[i].text = string.Format("{0:D2}:{1:D2}:{2:D2}", timeDif.Hours, timeDif.Minutes, timeDif.Seconds);
+					specialOfferTimerTexts[i].text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeDif.TotalHours, timeDif.Minutes, timeDif.Seconds);
 					// Bonus amount is the base count times the offer factor, truncated: 500 with
 					// factor 1.5 shows 750.
 					specialOfferTexts[i].text = (int)(productDiamondCounts[i] * offer.countFactor) + "";

@@ -53,9 +53,8 @@ public class LocalNotificationController : SingletonBehaviour<LocalNotificationC
     private DateTime GetClosestSaturday() {
         DateTime nowTime = DateTime.Today;
         DateTime notifTime = DateTime.Now;
-        // Only from 19:00 on is today skipped; at 18:56 on a Saturday today is still picked, so
-        // the delay comes out slightly negative.
-        if (notifTime.Hour > 18) {
+        // Once today's 18:55 has passed, today is skipped.
+        if (notifTime.TimeOfDay >= new TimeSpan(18, 55, 0)) {
             nowTime = nowTime.AddDays(1);
         }
         while (nowTime.DayOfWeek != DayOfWeek.Saturday)

@@ -164,7 +164,7 @@ public class RewardTimer : MonoBehaviour
                 pTimeRemaining -= (int)timeInterval;
 
                 int remTimeRemaining = pTimeRemaining % (int)timeInterval;
-                int coinCount = Mathf.FloorToInt(pTimeRemaining / 21600f);
+                int coinCount = Mathf.FloorToInt(pTimeRemaining / timeInterval);
                 if (coinCount > 0)
                 {
                     if (isStartCheck)

@@ -49,7 +49,7 @@ public class SpecialOfferArmor : MonoBehaviour
             var sec = specialOfferRemainingTime.TotalSeconds;
             TimeSpan t = TimeSpan.FromSeconds(sec);
 
-            specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", t.Hours ,t.Minutes);
+            specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", (int)t.TotalHours ,t.Minutes);
             if (t.TotalSeconds <= 0)
             {
                 // Find searches direct children only, so this parent is the specialOffer panel.
@@ -69,7 +69,7 @@ public class SpecialOfferArmor : MonoBehaviour
             var difference = finishedAt.Subtract(DateTime.Now);
             specialOfferRemainingTime = difference;
             specialOffer.SetActive(true);
-            specialOfferTimerText.text= string.Format("{0:D2}:{1:D2}", difference.Hours, difference.Minutes);
+            specialOfferTimerText.text= string.Format("{0:D2}:{1:D2}", (int)difference.TotalHours, difference.Minutes);
             // E.g. cost 100 with priceFactor 0.5 shows 50.
             specialOfferCostText.text= $"{productStandardCost * offer.priceFactor}";
         }

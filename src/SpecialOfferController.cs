@@ -112,9 +112,9 @@ public class SpecialOfferController : SingletonBehaviour<SpecialOfferController>
 
                 specialOfferRemainingTime = remainingTime;
 
-                // Only Hours and Minutes are shown, so a remaining time of 1 day 2 h 5 min reads
-                // "02:05", and a negative span gives negative values.
-                specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", remainingTime.Hours, remainingTime.Minutes);
+                // Whole hours and minutes are shown, so a remaining time of 1 day 2 h 5 min reads
+                // "26:05", and a negative span gives negative values.
+                specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", (int)remainingTime.TotalHours, remainingTime.Minutes);
                 specialOfferIndicator.SetActive(true);
                 bHasGoldOffer = true;
                 // Stops at the first matching pack, so the order of iapIds decides which offer's

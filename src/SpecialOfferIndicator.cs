@@ -21,7 +21,7 @@ public class SpecialOfferIndicator : MonoBehaviour
         specialOfferRemainingTime = specialOfferRemainingTime.Subtract(TimeSpan.FromSeconds(Time.deltaTime));
         double specialOfferRemainingSeconds = specialOfferRemainingTime.TotalSeconds;
         TimeSpan time = TimeSpan.FromSeconds(specialOfferRemainingSeconds);
-        specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes, time.Seconds);
+        specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)time.TotalHours, time.Minutes, time.Seconds);
 
         if (time.TotalSeconds <= 0)
         {

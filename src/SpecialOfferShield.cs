@@ -44,9 +44,8 @@ public class SpecialOfferShield : MonoBehaviour
 
             double td = specialOfferRemainingTime.TotalSeconds;
             TimeSpan t = TimeSpan.FromSeconds(td);
-            // Only the hour and minute components are shown, so days drop out: 1 day 2 h 5 min
-            // displays "02:05".
-            specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", t.Hours, t.Minutes);
+            // Whole hours and minutes are shown: 1 day 2 h 5 min displays "26:05".
+            specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", (int)t.TotalHours, t.Minutes);
 
             if (t.TotalSeconds <= 0)
                 specialOfferTimerText.transform.parent.gameObject.SetActive(false);
@@ -65,7 +64,7 @@ public class SpecialOfferShield : MonoBehaviour
 
             specialOfferRemainingTime = timerValue;
             specialOffer.SetActive(true);
-            specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", timerValue.Hours, timerValue.Minutes);
+            specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", (int)timerValue.TotalHours, timerValue.Minutes);
             // Example: a cost of 100 with a priceFactor of 0.7 shows "70".
             specialOfferCostText.text = productStandardCost * offer.priceFactor + string.Empty;
         }

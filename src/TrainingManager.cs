@@ -119,6 +119,7 @@ public class TrainingManager : SingletonBehaviour<TrainingManager>
     private bool dying;
     private bool isSadakAnimPlaying;
     private bool isNonPermeableShieldActive;
+    private Coroutine shieldActive;
     private bool isGamePaused;
 
     private int samanHealth = 100;
@@ -175,7 +176,7 @@ public class TrainingManager : SingletonBehaviour<TrainingManager>
                 {
                     shieldUse--;
                     SingletonBehaviour<UITraining>.instance.ShieldPressedImage(shieldUse);
-                    StartCoroutine(_ShieldActive());
+                    shieldActive = StartCoroutine(_ShieldActive());
                 }
             }
             else if (myTouch.phase == TouchPhase.Ended && touchPos.x > 0)
@@ -349,7 +350,11 @@ public class TrainingManager : SingletonBehaviour<TrainingManager>
 
         shield.SetActive(false);
         shieldCollider.enabled = false;
-
+        // A shield still up for the last dummy ends here, with its timer and flag.
+        if (shieldActive != null)
+            StopCoroutine(shieldActive);
+        shieldTimer.SetActive(false);
+        isNonPermeableShieldActive = false;
     }
 
     private void InstantiatePlayerArrow()

@@ -92,6 +92,7 @@ public class TutorialArrow : MonoBehaviour {
                             if (Time.time - startTime > throwInterval) {
                                 touchEndPos = new Vector3(pos.x, pos.y, 0f);
                                 ThrowArrow();
+                                break;
                             } else {
                                 SingletonBehaviour<TutorialManager>.instance.BowEmpty();
                             }

@@ -76,6 +76,9 @@ public class TutorialEnemyArrow : MonoBehaviour
             Quaternion lookRotation = Quaternion.LookRotation(rigidBody.velocity, transform.TransformDirection(Vector3.up)); // x axis rotation
             // Only z and w are kept, so the arrow turns within the 2D plane.
             transform.rotation = new Quaternion(0, 0, lookRotation.z, lookRotation.w);
+            // An arrow that missed is destroyed once it falls below y = -6.
+            if (transform.position.y < -6)
+                Destroy(gameObject);
         }
         else
         {

@@ -314,7 +314,11 @@ public class UIMain : SingletonBehaviour<UIMain>
     public void ButtonCampBack2MapNo()
     {
         campBack2MapScreen.SetActive(false);
-        Time.timeScale = 1;
+        // As with the progress-lost prompt, time stays frozen under a pause screen still showing.
+        if (!pauseScreen.activeSelf)
+        {
+            Time.timeScale = 1;
+        }
     }
 
     public void ButtonCampFightAgainProgressLostYes()

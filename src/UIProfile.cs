@@ -225,10 +225,10 @@ public class UIProfile : SingletonBehaviour<UIProfile>
         // Hours Played
         int hourPlayed = EncryptedPlayerPrefs.GetInt("HoursPlayed", 0);
 
-        // Hours, minutes and seconds are each shown to two digits; whole days are dropped, so
-        // 90061 seconds appears as 01:01:01.
+        // Whole hours, minutes and seconds are each shown to at least two digits, so 90061
+        // seconds appears as 25:01:01.
         TimeSpan t = TimeSpan.FromSeconds(hourPlayed);
-        string timePlayed = string.Format("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
+        string timePlayed = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)t.TotalHours, t.Minutes, t.Seconds);
 
         HoursPlayedText.text = LocalizationManager.Instance.GetText("HOURS_PLAYED") + timePlayed;
         HoursPlayedText.font = LocalizationManager.Instance.GetFont();

@@ -71,18 +71,23 @@ public class CampaignTests : GameTest
     [Fact]
     public void TownTimersPayTheirCoinsOnceTheirIntervalHasPassedAndTheMarkerBobsOverTheNextTown()
     {
-        CampaignScenes.Register();
+        CampaignScenes.Register(towns: 4);
         Scenes.StartGame();
         EncryptedPlayerPrefs.SetString("Campaign_A_Town1StartTime", CampaignScenes.Ago(21601));
         EncryptedPlayerPrefs.SetString("Campaign_A_Town2StartTime", CampaignScenes.Ago(3600));
         // Town 3 collects by itself: two intervals passed while the game was closed, 100 coins each.
         EncryptedPlayerPrefs.SetString("Campaign_A_Town3StartTime", CampaignScenes.Ago(2 * 21600 + 100));
         EncryptedPlayerPrefs.SetInt("Campaign_A_AutoCollectLevel3", 1);
+        // Town 4 too, but its interval is 12 hours: two of them passed.
+        EncryptedPlayerPrefs.SetString("Campaign_A_Town4StartTime", CampaignScenes.Ago(2 * 43200 + 100));
+        EncryptedPlayerPrefs.SetFloat("Campaign_A_Town4TimeInterval", 43200);
+        EncryptedPlayerPrefs.SetInt("Campaign_A_AutoCollectLevel4", 1);
         EncryptedPlayerPrefs.SetInt("CampaignUnlockedLevel", 2);
 
         SceneManager.LoadScene("CampaignMapA");
         Host.RunFrames(3);
-        Assert.Equal(200, EncryptedPlayerPrefs.GetInt("CoinCount", 0));
+        Assert.Equal(400, EncryptedPlayerPrefs.GetInt("CoinCount", 0));
+        Assert.StartsWith("11:58:", Town(4).transform.Find("Timer").GetComponent<Text>().text);
         Assert.StartsWith("05:58:", Town(3).transform.Find("Timer").GetComponent<Text>().text);
 
         // Town 1's popup shows its coins; town 2 is still counting down.
@@ -96,7 +101,7 @@ public class CampaignTests : GameTest
 
         UICampaignMapA.instance.ButtonTownCollect(1);
         Host.RunFrames(1);
-        Assert.Equal(200 + coins, EncryptedPlayerPrefs.GetInt("CoinCount", 0));
+        Assert.Equal(400 + coins, EncryptedPlayerPrefs.GetInt("CoinCount", 0));
         Assert.False(popup.gameObject.activeSelf);
         Assert.StartsWith("05:59:5", Town(1).transform.Find("Timer").GetComponent<Text>().text);
         Assert.True(Town(1).transform.Find("Slider").GetComponent<Slider>().value > 99f);
@@ -176,7 +181,17 @@ public class CampaignTests : GameTest
         Assert.Contains(30, InventoryController.instance.DragonLevels);
         DragonBehaviour dragon = Object.FindObjectOfType<DragonBehaviour>();
         Collider2D neck = dragon.transform.Find("neck").GetComponent<Collider2D>();
-        for (int i = 0; i < 3; i++)
+
+        // A hit in the middle of stage B ends that cycle: after the reaction only the new one runs.
+        DragonBones.Animation anim = Object.FindObjectOfType<DragonBones.UnityArmatureComponent>().animation;
+        anim.animations["A-B"].duration = anim.animations["B"].duration = 3f;
+        anim.animations["A-C"].duration = anim.animations["C"].duration = 0.1f;
+        Assert.True(Host.RunUntil(() => anim.lastAnimationName == "B", 2f));
+        Host.Trigger(SingleScenes.Shoot(), neck);
+        Host.RunSeconds(2f);
+        Assert.Equal("A-B", anim.lastAnimationName);
+
+        for (int i = 0; i < 2; i++)
             Host.Trigger(SingleScenes.Shoot(), neck);
         Host.RunFrames(1);
         Assert.True(dragon.dying);
@@ -202,6 +217,12 @@ public class CampaignTests : GameTest
         Host.RunSeconds(2f);
         Assert.Equal(1, Score);
         int spi = SingleScenes.Enemies()[0].SpawnPointIndex;
+
+        // No on the prompt opened from the pause screen leaves the match paused.
+        UIMain.instance.ButtonPause();
+        UIMain.instance.ButtonPauseScreenHome();
+        UIMain.instance.ButtonCampBack2MapNo();
+        Assert.Equal(0f, Time.timeScale);
 
         UIMain.instance.ButtonPauseScreenHome();
         Assert.True(UIMain.instance.CampBack2MapScreen.activeSelf);

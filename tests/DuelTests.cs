@@ -182,5 +182,17 @@ public class DuelTests : GameTest
         Assert.True(PhotonNetwork.inRoom);
         Assert.Empty(Host.Exceptions);
     }
+
+    // The opponent's copy of an arrow flies mirrored, to the left: it turns to face its flight.
+    [Fact]
+    public void AnArrowFlyingLeftFacesItsFlight()
+    {
+        var arrow = new GameObject("arrow");
+        Rigidbody2D body = arrow.AddComponent<Rigidbody2D>();
+        arrow.AddComponent<ArrowRotationMM>();
+        body.velocity = new Vector2(-10f, 2f);
+        Host.RunFrames(2);
+        Assert.InRange(Vector3.Angle(arrow.transform.right, body.velocity), 0f, 1f);
+    }
 }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -96,7 +97,10 @@ public class TrainingTests : GameTest
         Assert.Equal(4, arrow.GetComponent<ArrowMovementTraining>().Get<int>("bowState"));
         Mouse(-3.2f, -2.1f, false);
         Host.RunSeconds(0.5f);
-        Assert.Equal(3, System.Array.FindAll(Object.FindObjectsOfType<ArrowMovementTraining>(), a => a.isThrown).Length);
+        ArrowMovementTraining[] thrown = System.Array.FindAll(Object.FindObjectsOfType<ArrowMovementTraining>(), a => a.isThrown);
+        Assert.Equal(3, thrown.Length);
+        // Each of the two follow the first at a speed of its own.
+        Assert.Equal(3, thrown.Select(a => a.GetComponent<Rigidbody2D>().velocity.x).Distinct().Count());
 
         // A strong arrow goes through the part it hits.
         Host.Trigger(arrow.GetComponent<Collider2D>(), Part("body"));
@@ -109,6 +113,15 @@ public class TrainingTests : GameTest
         Assert.True(TM.Shield.activeSelf);
         Host.RunSeconds(0.2f);
         Assert.False(TM.Shield.activeSelf);
+
+        // Bow3 previews the shot; each frame's new preview takes the old lines' own materials with them.
+        ui.ButtonBows((int)BowType.Bow3);
+        Host.RunSeconds(1.1f);
+        Mouse(-3f, -2f, true);
+        Mouse(-3.6f, -2.3f, true);
+        Material preview = Object.FindObjectsOfType<LineRenderer>().First(l => !l.GetComponent<ArrowMovementTraining>()).material;
+        Mouse(-3.6f, -2.3f, true);
+        Assert.False(preview);
         Assert.Empty(Host.Exceptions);
     }
 

@@ -231,6 +231,11 @@ namespace UnityEngine
             c.Step();
             return c;
         }
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.finished = true;
+            coroutines.Remove(routine);
+        }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines) c.finished = true;

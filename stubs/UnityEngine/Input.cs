@@ -13,6 +13,7 @@ namespace UnityEngine
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
+        public float pressure { get; set; }
     }
 
     // Touches and the mouse are independent here: on a device Unity also moves the mouse with the first touch,
@@ -27,7 +28,8 @@ namespace UnityEngine
         public static Touch[] touches { get { return (Touch[])current.Clone(); } }
         public static int touchCount { get { return current.Length; } }
         public static Touch GetTouch(int index) { return current[index]; }
-        public static bool touchPressureSupported { get { return false; } }
+        // Host: whether the device reports the touches' pressure; it does not unless a test says so.
+        public static bool touchPressureSupported { get; set; }
 
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
@@ -70,6 +72,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             current = new Touch[0];
+            touchPressureSupported = false;
             mouse = Vector3.zero;
             mouseHeld = mouseDown = mouseUp = false;
             keysDown.Clear();

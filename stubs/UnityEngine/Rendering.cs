@@ -60,12 +60,24 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material materialField;
+        bool ownMaterial;
 
-        // As in Unity, reading material never gives null: a renderer without one gets its own.
+        // As in Unity, the first read of material gives the renderer its own copy of the material set on it
+        // (or of the default one), which lives on until it is destroyed.
         public Material material
         {
-            get { return materialField ?? (materialField = new Material("Default-Material")); }
-            set { materialField = value; }
+            get
+            {
+                if (!ownMaterial)
+                {
+                    Material shared = materialField;
+                    materialField = shared == null ? new Material("Default-Material")
+                        : new Material(shared.name + " (Instance)") { mainTextureScale = shared.mainTextureScale };
+                    ownMaterial = true;
+                }
+                return materialField;
+            }
+            set { materialField = value; ownMaterial = false; }
         }
     }
 
