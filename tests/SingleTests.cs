@@ -23,11 +23,7 @@ public class SingleTests : GameTest
         Assert.Equal(EnemyType.Green, SingleScenes.Enemies()[0].Type);
 
         // Bow3 previews the shot; each frame's new preview takes the old lines' own materials with them.
-        Host.RunSeconds(GM.ArrowStartAnimTime + 0.1f);
-        Input.SetMouse(SingleScenes.Screen(-4f, 0f), true);
-        Host.RunFrames(1);
-        Input.SetMouse(SingleScenes.Screen(-5f, -0.5f), true);
-        Host.RunFrames(1);
+        SingleScenes.Draw();
         Material preview = Object.FindObjectOfType<LineRenderer>().material;
         Host.RunFrames(1);
         Assert.True(Object.FindObjectOfType<LineRenderer>());
@@ -40,15 +36,10 @@ public class SingleTests : GameTest
     {
         SingleScenes.Start(inv => EncryptedPlayerPrefs.SetInt("FTOn", 1));
         Input.touchPressureSupported = true;
-        Host.RunSeconds(GM.ArrowStartAnimTime + 0.1f);
-        Rigidbody2D arrow = GM.ActiveArrow.GetComponent<Rigidbody2D>();
-        Input.SetMouse(SingleScenes.Screen(-4f, 0f), true);
-        Host.RunFrames(1);
+        // The finger drawing the bow presses at 2.5.
         Input.SetTouches(new Touch { position = SingleScenes.Screen(-5f, -0.5f), phase = TouchPhase.Moved, pressure = 2.5f });
-        Input.SetMouse(SingleScenes.Screen(-5f, -0.5f), true);
+        Rigidbody2D arrow = SingleScenes.Shoot().attachedRigidbody;
         Host.RunFrames(1);
-        Input.SetMouse(SingleScenes.Screen(-5f, -0.5f), false);
-        Host.RunFrames(2);
         // A force of 25 (pressure 2.5 × 10) along the aim (2, 1)/√5, on the arrow's mass 0.05.
         Assert.Equal(25f * 2f / (float)System.Math.Sqrt(5) / 0.05f * Time.fixedDeltaTime, arrow.velocity.x, 3);
         Assert.Empty(Host.Exceptions);

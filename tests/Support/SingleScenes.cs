@@ -47,8 +47,9 @@ public static class SingleScenes
     public static EnemyBehaviour[] Enemies() { return UnityEngine.Object.FindObjectsOfType<EnemyBehaviour>(); }
     public static int Health { get { return GameManager.instance.Get<int>("playerHealth"); } }
 
-    /// <summary>Draws the ready arrow with the mouse on the left half and lets go; returns the thrown arrow.</summary>
-    public static Collider2D Shoot()
+    /// <summary>Waits out the draw animation and pulls the ready arrow with the mouse on the left half, from (-4, 0)
+    /// to (-5, -0.5), still held; returns the arrow.</summary>
+    public static GameObject Draw()
     {
         Host.RunSeconds(GameManager.instance.ArrowStartAnimTime + 0.1f);
         GameObject arrow = GameManager.instance.ActiveArrow;
@@ -56,6 +57,13 @@ public static class SingleScenes
         Host.RunFrames(1);
         Input.SetMouse(Screen(-5f, -0.5f), true);
         Host.RunFrames(1);
+        return arrow;
+    }
+
+    /// <summary>Draws the ready arrow and lets go; returns the thrown arrow.</summary>
+    public static Collider2D Shoot()
+    {
+        GameObject arrow = Draw();
         Input.SetMouse(Screen(-5f, -0.5f), false);
         Host.RunFrames(1);
         return arrow.GetComponent<Collider2D>();
