@@ -85,6 +85,7 @@ public class TutorialEnemyArrow : MonoBehaviour
             if (transform.position.y < -6 || !EnemyGO)
             {
                 Destroy(gameObject);
+                return;
             }
 
             if (!isThrown)
