@@ -107,7 +107,7 @@ public class BotController : SingletonBehaviour<BotController> {
     {
         Vector3 arrowPosition = MultiGameContPhoton.instance.EnemyBow.transform.Find("arrow").position;
                 
-        activeArrow = Instantiate(botArrowPrefab, arrowPosition, Quaternion.identity) as GameObject;
+        activeArrow = Instantiate(botArrowPrefab, arrowPosition, Quaternion.identity);
 
         botArrows.Add(activeArrow);
 

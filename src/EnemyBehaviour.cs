@@ -41,7 +41,7 @@ public class EnemyBehaviour : MonoBehaviour
     {
         // The bar is placed once from a world point 1.7 above the enemy, as the tutorial enemy's.
         Vector3 sliderPos = Camera.main.WorldToScreenPoint(new Vector3(transform.position.x + 0.1f, transform.position.y + 1.7f, transform.position.z));
-        enemyHealthSliderGO = Instantiate(enemyHealthSliderPrefab, GameObject.FindGameObjectWithTag("Canvas").transform, false) as GameObject;
+        enemyHealthSliderGO = Instantiate(enemyHealthSliderPrefab, GameObject.FindGameObjectWithTag("Canvas").transform, false);
         enemyHealthSliderGO.transform.position = sliderPos;
         enemyHealthSliderGO.transform.SetSiblingIndex(6);
         enemyHealthSlider = enemyHealthSliderGO.GetComponent<Slider>();
@@ -70,7 +70,7 @@ public class EnemyBehaviour : MonoBehaviour
 
     private void InstantiateEnemyArrow()
     {
-        activeEnemyArrow = Instantiate(enemyArrowPrefab, new Vector3(transform.position.x - 0.3f, transform.position.y + 0.5f, 1), Quaternion.identity) as GameObject;
+        activeEnemyArrow = Instantiate(enemyArrowPrefab, new Vector3(transform.position.x - 0.3f, transform.position.y + 0.5f, 1), Quaternion.identity);
         EnemyArrowMovement arrowScript = activeEnemyArrow.GetComponent<EnemyArrowMovement>();
         arrowScript.ThrowAnimTime = throwAnimTime;
         arrowScript.EnemyGO = gameObject;
@@ -143,7 +143,7 @@ public class EnemyBehaviour : MonoBehaviour
     private void ChangeBow(int index)
     {
         Destroy(enemyBow);
-        enemyBow = Instantiate(enemyBowPrefabs[index]) as GameObject;
+        enemyBow = Instantiate(enemyBowPrefabs[index]);
         enemyBow.transform.SetParent(this.gameObject.transform, false);
         enemyBow.transform.localPosition = new Vector3(-0.019f, 0.482f, -1f);
     }

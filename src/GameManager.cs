@@ -1687,7 +1687,7 @@ public class GameManager : SingletonBehaviour<GameManager>
     private void InstantiateDragon()
     {
         enemyDragon = Resources.Load("Single/Dragon1") as GameObject;
-        GameObject dragon = Instantiate(enemyDragon) as GameObject;
+        GameObject dragon = Instantiate(enemyDragon);
         activeEnemies.Add(dragon);
         availableSpawnIndexes.Remove(0);
         enemyInstantiateTime = Time.time;
@@ -1710,7 +1710,7 @@ public class GameManager : SingletonBehaviour<GameManager>
     private void InstantiateBat(float bat2ManRatio)
     {
         enemyBat = Resources.Load("Single/Bat") as GameObject;
-        GameObject bat = Instantiate(enemyBat) as GameObject;
+        GameObject bat = Instantiate(enemyBat);
         Debug.Log("bat2ManRatio: " + bat2ManRatio);
         // The ratio is how much of one kill this bat counts for in campaign scoring. Endless bats
         // get 0.
@@ -1751,7 +1751,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 
         Vector3 spawnPointPos = spawnPoints[spawnIndex].position;
 
-        GameObject enemy = Instantiate(enemyPrefab, spawnPointPos, Quaternion.identity) as GameObject;
+        GameObject enemy = Instantiate(enemyPrefab, spawnPointPos, Quaternion.identity);
         activeEnemies.Add(enemy);
         // The enemy keeps its spawn index so it can be saved and handed back to KillEnemy.
         enemy.GetComponent<EnemyBehaviour>().SpawnPointIndex = spawnIndex;
@@ -2023,7 +2023,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 
             SingletonBehaviour<InventoryController>.instance.Add2SingleTotalDeaths(1);
 
-            playerCopy = Instantiate(player) as GameObject;
+            playerCopy = Instantiate(player);
             player.SetActive(false);
 
             // The headshot label is shown on the copy, because the original is now inactive.

@@ -41,7 +41,7 @@ public class HeadScript : MonoBehaviour
         GameObject text = transform.parent.Find("headshotText").gameObject;
         text.SetActive(true);
         text.transform.localScale = new Vector3(0, 0, 0);
-        LeanTween.scale((GameObject)text, new Vector3(1, 1, 1), 0.5f).setEaseOutBack();
+        LeanTween.scale(text, new Vector3(1, 1, 1), 0.5f).setEaseOutBack();
         // Waits as long as the 0.5 s tween, so the text hides right after reaching full scale.
         yield return new WaitForSeconds(0.5f);
         text.SetActive(false);

@@ -336,7 +336,7 @@ public class IUMainMenu : SingletonBehaviour<IUMainMenu>
 		// The language is set first so each LocalizationUIText reloads in the new one.
 		// FindObjectsOfType finds only active objects.
 		LocalizationManager.Instance.SetCurrentLanguage(languageDropDown.value);
-		var allLocalizatedText = FindObjectsOfType<LocalizationUIText>() as LocalizationUIText[];
+		var allLocalizatedText = FindObjectsOfType<LocalizationUIText>();
 		foreach (var singleText in allLocalizatedText)
 		{
 			singleText.ResetLanguage();

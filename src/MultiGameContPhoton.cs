@@ -927,7 +927,7 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         {
             // A fresh enemy is built at the stored enemy position and kept inactive. FixedUpdate
             // or an incoming position then makes it active again.
-            enemy = (GameObject)Instantiate(enemyPrefab, enemyPos, Quaternion.identity);
+            enemy = Instantiate(enemyPrefab, enemyPos, Quaternion.identity);
             enemyBow = enemy.transform.Find("_EnemyBowMulti").gameObject;
             enemyHead = enemy.transform.Find("head").gameObject;
             enemy.tag = "Enemy";
@@ -1039,7 +1039,7 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         }
         else
         {
-            player = (GameObject)Instantiate(playerPrefab, playerPos, Quaternion.identity);
+            player = Instantiate(playerPrefab, playerPos, Quaternion.identity);
             playerBow = player.transform.Find("PlayerBowMulti").gameObject;
             playerHead = player.transform.Find("head").gameObject;
             player.tag = "Player";

@@ -38,7 +38,7 @@ public class TutorialEnemy : MonoBehaviour
         // The bar is placed once from a world point 1.7 above the enemy, so it does not follow the
         // enemy if it moves later.
         Vector3 sliderPos = Camera.main.WorldToScreenPoint(new Vector3(transform.position.x + 0.1f, transform.position.y + 1.7f, transform.position.z));
-        enemyHealthSliderGO = Instantiate(enemyHealthSliderPrefab, GameObject.FindGameObjectWithTag("Canvas").transform, false) as GameObject;
+        enemyHealthSliderGO = Instantiate(enemyHealthSliderPrefab, GameObject.FindGameObjectWithTag("Canvas").transform, false);
         enemyHealthSliderGO.transform.position = sliderPos;
         enemyHealthSliderGO.transform.SetSiblingIndex(6);
         enemyHealthSlider = enemyHealthSliderGO.GetComponent<Slider>();
@@ -70,7 +70,7 @@ public class TutorialEnemy : MonoBehaviour
 
     private void InstantiateEnemyArrow()
     {
-        activeEnemyArrow = Instantiate(enemyArrowPrefab, new Vector3(transform.position.x - 0.3f, transform.position.y + 0.5f, 1), Quaternion.identity) as GameObject;
+        activeEnemyArrow = Instantiate(enemyArrowPrefab, new Vector3(transform.position.x - 0.3f, transform.position.y + 0.5f, 1), Quaternion.identity);
         TutorialEnemyArrow arrowScript = activeEnemyArrow.GetComponent<TutorialEnemyArrow>();
         arrowScript.ThrowAnimTime = throwAnimTime;
         arrowScript.EnemyGO = gameObject;
@@ -109,7 +109,7 @@ public class TutorialEnemy : MonoBehaviour
         Destroy(enemyBow);
         // Index 4 is the empty bow and 0 to 3 are the draw stages, so the array needs at least
         // five entries.
-        enemyBow = Instantiate(enemyBowPrefabs[4]) as GameObject;
+        enemyBow = Instantiate(enemyBowPrefabs[4]);
         enemyBow.transform.SetParent(this.gameObject.transform, false);
         enemyBow.transform.localPosition = new Vector3(-0.019f, 0.482f, -1f);
     }
@@ -118,7 +118,7 @@ public class TutorialEnemy : MonoBehaviour
     {
         // Destroy bow, add pulled bow
         Destroy(enemyBow);
-        enemyBow = Instantiate(enemyBowPrefabs[0]) as GameObject;
+        enemyBow = Instantiate(enemyBowPrefabs[0]);
         enemyBow.transform.SetParent(this.gameObject.transform, false);
         enemyBow.transform.localPosition = new Vector3(-0.019f, 0.482f, -1f);
     }
@@ -127,7 +127,7 @@ public class TutorialEnemy : MonoBehaviour
     {
         // Destroy bow, add pulled bow
         Destroy(enemyBow);
-        enemyBow = Instantiate(enemyBowPrefabs[1]) as GameObject;
+        enemyBow = Instantiate(enemyBowPrefabs[1]);
         enemyBow.transform.SetParent(this.gameObject.transform, false);
         enemyBow.transform.localPosition = new Vector3(-0.019f, 0.482f, -1f);
     }
@@ -136,7 +136,7 @@ public class TutorialEnemy : MonoBehaviour
     {
         // Destroy bow, add pulled bow
         Destroy(enemyBow);
-        enemyBow = Instantiate(enemyBowPrefabs[2]) as GameObject;
+        enemyBow = Instantiate(enemyBowPrefabs[2]);
         enemyBow.transform.SetParent(this.gameObject.transform, false);
         enemyBow.transform.localPosition = new Vector3(-0.019f, 0.482f, -1f);
     }
@@ -145,7 +145,7 @@ public class TutorialEnemy : MonoBehaviour
     {
         // Destroy bow, add pulled bow
         Destroy(enemyBow);
-        enemyBow = Instantiate(enemyBowPrefabs[3]) as GameObject;
+        enemyBow = Instantiate(enemyBowPrefabs[3]);
         enemyBow.transform.SetParent(this.gameObject.transform, false);
         enemyBow.transform.localPosition = new Vector3(-0.019f, 0.482f, -1f);
     }
