@@ -398,8 +398,7 @@ public class ArrowMovement : MonoBehaviour
 	        }
 	        else if (coll.tag == "CoinCase" || coll.tag == "CoinCaseBlue" || coll.tag == "CoinCaseRed")
 	        {
-	        	GameObject gm = coll.gameObject;
-	        	GameManager.instance.PlayerCoinCase(gm);
+	        	GameManager.instance.PlayerCoinCase(coll.gameObject);
 	        	if (InventoryController.instance.CurrentArrow != ArrowType.Strong)
 	      		{
 	      			Destroy(gameObject);

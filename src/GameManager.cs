@@ -1037,8 +1037,7 @@ public class GameManager : SingletonBehaviour<GameManager>
         // its own, as a later one may have replaced the field.
         pstart = Instantiate(playerStartArrow);
         GameObject start = pstart;
-        var arr = pstart.transform.Find("arrow").GetComponent<SpriteRenderer>();
-        arr.sprite = arrowUpSprites[bowId];
+        pstart.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[bowId];
 
         playerBow.transform.Find("upperArmRight").gameObject.SetActive(false);
         playerBow.transform.Find("lowerArmRight").gameObject.SetActive(false);
@@ -1775,9 +1774,8 @@ public class GameManager : SingletonBehaviour<GameManager>
     private int GetRandomSpawnPointIndex()
     {
         int randomValue = UnityEngine.Random.Range(0, availableSpawnIndexes.Count);
-        int theIndex = availableSpawnIndexes[randomValue];
 
-        return theIndex;
+        return availableSpawnIndexes[randomValue];
     }
 
     /// <summary>

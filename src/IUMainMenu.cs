@@ -101,7 +101,7 @@ public class IUMainMenu : SingletonBehaviour<IUMainMenu>
 			{
 				AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 				AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-				bool success = activity.Call<bool>("moveTaskToBack", true);
+				activity.Call<bool>("moveTaskToBack", true);
 			}
 		}
 	}

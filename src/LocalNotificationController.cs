@@ -42,7 +42,6 @@ public class LocalNotificationController : SingletonBehaviour<LocalNotificationC
         NotificationManager.SendCustom(notificationParams);
     }
     public void SetNextDayNotification() {
-        DateTime nowTime = DateTime.Today;
         DateTime firestTime = GetNextNotificationTime();
         // Measured from the current moment, not midnight; e.g. two days ahead at 18:55, called at
         // 10:00, gives a delay of 2 days 8h55m.

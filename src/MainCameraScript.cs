@@ -7,7 +7,6 @@ public class MainCameraScript : MonoBehaviour {
 	
 	void Awake () {
 		// Keeps a fixed visible half-width of 8.88889 units: at 16:9 the half-height becomes 5.
-		var orthographicSize = 8.88889f / Camera.main.aspect;
-		Camera.main.orthographicSize = orthographicSize;
+		Camera.main.orthographicSize = 8.88889f / Camera.main.aspect;
 	}
 }

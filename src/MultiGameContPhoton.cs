@@ -1103,8 +1103,7 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
     void GameOver()
     {
         // add time played
-        int t = (int)(Time.time - playTimeStart);
-        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed(t);
+        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed((int)(Time.time - playTimeStart));
 
         // The draw check comes first, because both scores can reach the round count in the same
         // exchange. A draw pays 100 coins, a win 300, and a loss nothing.
@@ -1270,8 +1269,7 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         coinEarnedText.text = string.Empty;
         tickImage.SetActive(false);
 
-        int t = (int)(Time.time - playTimeStart);
-        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed(t);
+        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed((int)(Time.time - playTimeStart));
 
         PhotonNetwork.LeaveRoom();
         yield return new WaitForSeconds(1f);
@@ -1291,8 +1289,7 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         coinEarnedText.font = LocalizationManager.Instance.GetFont();
         tickImage.SetActive(false);
 
-        int t = (int)(Time.time - playTimeStart);
-        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed(t);
+        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed((int)(Time.time - playTimeStart));
 
         // A still-visible room counts as the opponent quitting mid-match, and the player is paid a
         // win of 300 coins.

@@ -90,8 +90,7 @@ public class OwnAdController : SingletonBehaviour<OwnAdController>
     /// <returns>The read game file.</returns>
     IEnumerator _ReadGameFile()
     {
-        string url = gameFilename;
-        string fullURL = serverURL + url;
+        string fullURL = serverURL + gameFilename;
         if (!FileExistsInURL(fullURL))
         {
             // Both branches build the same URL, so the file is requested whether or not the HEAD
@@ -104,10 +103,9 @@ public class OwnAdController : SingletonBehaviour<OwnAdController>
         else
         {
             Debug.Log("www: " + www.text);
-            string val2 = www.text;
             // Empty lines are dropped, so the first line must be the promote number and the second
             // the bundle ID; fewer than two non-empty lines makes the indexing throw.
-            List<string> GameFileLines = new List<string>(val2.Split(new string[] { "\r", "\n" }, System.StringSplitOptions.RemoveEmptyEntries));
+            List<string> GameFileLines = new List<string>(www.text.Split(new string[] { "\r", "\n" }, System.StringSplitOptions.RemoveEmptyEntries));
 
             int promoteNumber;
             bool result = int.TryParse(GameFileLines[0], out promoteNumber);

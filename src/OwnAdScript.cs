@@ -53,8 +53,6 @@ public class OwnAdScript : SingletonBehaviour<OwnAdScript>
 	IEnumerator _ShowAd()
 	{
 
-		Sprite s;
-
 		// Loop runs for about 2 seconds at most, otherwise if download was slow the app will
 		// be stuck with the waiting image.
 		for (int i = 0; i < 7; i++)
@@ -70,8 +68,7 @@ public class OwnAdScript : SingletonBehaviour<OwnAdScript>
 			Texture2D t = OwnAdController.instance.Texture;
 			Rect rect = new Rect(0, 0, t.width, t.height);
 			// Centre pivot, 100 pixels per unit.
-			s = Sprite.Create(t, rect, new Vector2(0.5f, 0.5f), 100f);
-			adImage.sprite = s;
+			adImage.sprite = Sprite.Create(t, rect, new Vector2(0.5f, 0.5f), 100f);
 			ownAdPopup.SetActive(true);
 			OwnAdController.instance.IsAdShown = true;
 		}

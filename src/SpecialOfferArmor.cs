@@ -46,8 +46,7 @@ public class SpecialOfferArmor : MonoBehaviour
             specialOfferRemainingTime = specialOfferRemainingTime.Subtract(TimeSpan.FromSeconds(Time.deltaTime));
 
             
-            var sec = specialOfferRemainingTime.TotalSeconds;
-            TimeSpan t = TimeSpan.FromSeconds(sec);
+            TimeSpan t = TimeSpan.FromSeconds(specialOfferRemainingTime.TotalSeconds);
 
             specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", (int)t.TotalHours ,t.Minutes);
             if (t.TotalSeconds <= 0)

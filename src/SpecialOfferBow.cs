@@ -47,8 +47,7 @@ public class SpecialOfferBow : MonoBehaviour
         {
             specialOfferRemainingTime = specialOfferRemainingTime.Subtract(TimeSpan.FromSeconds(Time.deltaTime));
 
-            var sec = specialOfferRemainingTime.TotalSeconds;
-            var t = TimeSpan.FromSeconds(sec);
+            var t = TimeSpan.FromSeconds(specialOfferRemainingTime.TotalSeconds);
             specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", (int)t.TotalHours, t.Minutes);
             if (t.TotalSeconds <= 0 || (offer != null && GoWController.instance.IsOfferDisappeared(offer)))
             {

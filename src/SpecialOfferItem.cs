@@ -42,8 +42,7 @@ public class SpecialOfferItem : MonoBehaviour
             // then on.
             specialOfferRemainingTime = specialOfferRemainingTime.Subtract(TimeSpan.FromSeconds(Time.deltaTime));
 
-            double td = specialOfferRemainingTime.TotalSeconds;
-            TimeSpan t = TimeSpan.FromSeconds(td);
+            TimeSpan t = TimeSpan.FromSeconds(specialOfferRemainingTime.TotalSeconds);
             // Whole hours and minutes are shown: 1 day 2 h 5 min displays "26:05".
             specialOfferTimerText.text = string.Format("{0:D2}:{1:D2}", (int)t.TotalHours, t.Minutes);
 

@@ -11,9 +11,7 @@ public class TutorialHeadScript : MonoBehaviour
         // The popup plays on every such hit, even when HeadShotEnemy does not count it.
         if (coll.gameObject.tag == "Arrow" && transform.parent.tag == "Enemy")
         {
-            ArrowType aType = ArrowType.Standard;
-
-            transform.parent.GetComponent<TutorialEnemy>().HeadShotEnemy(gameObject.GetComponent<Rigidbody2D>(), aType);
+            transform.parent.GetComponent<TutorialEnemy>().HeadShotEnemy(gameObject.GetComponent<Rigidbody2D>(), ArrowType.Standard);
             StartCoroutine(_Anim());
 
         }

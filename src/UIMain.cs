@@ -171,7 +171,7 @@ public class UIMain : SingletonBehaviour<UIMain>
 
         if (EncryptedPlayerPrefs.GetInt("ShowAd", 0) == 1)
         {
-            bool result = SingletonBehaviour<AdmobController>.instance.InterstitialShow(true);
+            SingletonBehaviour<AdmobController>.instance.InterstitialShow(true);
             SceneManager.LoadScene("SingleMain");
         }
         else
@@ -187,7 +187,7 @@ public class UIMain : SingletonBehaviour<UIMain>
 
         if (EncryptedPlayerPrefs.GetInt("ShowAd", 0) == 1)
         {
-            bool result = SingletonBehaviour<AdmobController>.instance.InterstitialShow(false);
+            SingletonBehaviour<AdmobController>.instance.InterstitialShow(false);
         }
 
         //go to main menu
@@ -462,7 +462,7 @@ public class UIMain : SingletonBehaviour<UIMain>
 
         if (EncryptedPlayerPrefs.GetInt("ShowAd", 0) == 1)
         {
-            bool result = SingletonBehaviour<AdmobController>.instance.InterstitialShow(false);
+            SingletonBehaviour<AdmobController>.instance.InterstitialShow(false);
         }
         Back2CampaignMap();
     }
