@@ -288,14 +288,14 @@ public class ArrowMovement : MonoBehaviour
 		    else if (lookDir != Vector3.zero && trajectorySpeed != 0)
 		    {
 		    	Quaternion rot = Quaternion.LookRotation(lookDir, transform.TransformDirection(Vector3.up)); 
-		        Quaternion xRot = new Quaternion(0, 0, rot.z, rot.w);
+		        Quaternion zRot = new Quaternion(0, 0, rot.z, rot.w);
 		        // Aiming is limited to about 85 degrees above or below straight right, so z must
 		        // lie in [0, 85) or (275, 360]. Directions outside this range leave the rotation,
 		        // bow and preview unchanged.
-		        if (xRot.eulerAngles.z >= 0 && xRot.eulerAngles.z < 85 || xRot.eulerAngles.z > 275 && xRot.eulerAngles.z <= 360)
+		        if (zRot.eulerAngles.z >= 0 && zRot.eulerAngles.z < 85 || zRot.eulerAngles.z > 275 && zRot.eulerAngles.z <= 360)
 				{
-		        	transform.rotation = xRot;
-		        	GameManager.instance.ChangeBowRotation(xRot);
+		        	transform.rotation = zRot;
+		        	GameManager.instance.ChangeBowRotation(zRot);
 		        	float a = 0.0347f;
 		        	float b = 2.3f;
 		        	if (!GameManager.instance.Shield.activeSelf || InventoryController.instance.CurrentShield == ShieldType.Permeable)

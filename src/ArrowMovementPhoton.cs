@@ -140,12 +140,12 @@ public class ArrowMovementPhoton : Photon.MonoBehaviour
         if (lookDir != Vector3.zero && trajectorySpeed != 0)
         {
             Quaternion rot = Quaternion.LookRotation(lookDir, transform.TransformDirection(Vector3.up));
-            Quaternion xRot = new Quaternion(0, 0, rot.z, rot.w);
+            Quaternion zRot = new Quaternion(0, 0, rot.z, rot.w);
             // Within about 85 degrees above or below straight right.
-            if (xRot.eulerAngles.z >= 0 && xRot.eulerAngles.z < 85 || xRot.eulerAngles.z > 275 && xRot.eulerAngles.z <= 360)
+            if (zRot.eulerAngles.z >= 0 && zRot.eulerAngles.z < 85 || zRot.eulerAngles.z > 275 && zRot.eulerAngles.z <= 360)
             {
-                transform.rotation = xRot;
-                MultiGameContPhoton.instance.ChangeBowRotation(xRot);
+                transform.rotation = zRot;
+                MultiGameContPhoton.instance.ChangeBowRotation(zRot);
             }
         }
     }

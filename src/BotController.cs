@@ -19,7 +19,7 @@ public class BotController : SingletonBehaviour<BotController> {
     private BowType botBowType;
     private ArrowType botArrowType;
     private float idealZAngle;
-    private string pName;
+    private string botName;
     private bool aiming;
     private int botShieldUse = 1;
        
@@ -41,7 +41,7 @@ public class BotController : SingletonBehaviour<BotController> {
         
     IEnumerator Start()
     {
-        pName = InventoryController.instance.MultiEnemyName;
+        botName = InventoryController.instance.MultiEnemyName;
 
         // Waits three seconds before reading the bot's items, so they are read later than the
         // enemy name above.
@@ -100,7 +100,7 @@ public class BotController : SingletonBehaviour<BotController> {
 
         MultiGameContPhoton.instance.SetEnemyStartPosition(randomPosition);
 
-        MultiGameContPhoton.instance.SetEnemyName(pName);
+        MultiGameContPhoton.instance.SetEnemyName(botName);
     }
 
     void InstantiateBotArrow()

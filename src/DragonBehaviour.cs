@@ -165,16 +165,16 @@ public class DragonBehaviour : MonoBehaviour
     {
         dbAnimStop = true;
 
-        string animStart = armatureComponent.animation.lastAnimationName;
+        string lastAnim = armatureComponent.animation.lastAnimationName;
         armatureComponent.animation.Stop(null);
-        string animStartToC = "C";
-        if (animStart == "B" || animStart == "B-D")
+        string deathEntry = "C";
+        if (lastAnim == "B" || lastAnim == "B-D")
         {
-            animStartToC = "B-E";
+            deathEntry = "B-E";
         }
-        armatureComponent.animation.Play(animStartToC, 1);
-        animator.SetTrigger(animStartToC);
-        yield return new WaitForSeconds(armatureComponent.animation.animations[animStartToC].duration);
+        armatureComponent.animation.Play(deathEntry, 1);
+        animator.SetTrigger(deathEntry);
+        yield return new WaitForSeconds(armatureComponent.animation.animations[deathEntry].duration);
 
         // E
         armatureComponent.animation.Play("E", 1);

@@ -197,14 +197,14 @@ public class EnemyBehaviour : MonoBehaviour
     IEnumerator _FlamedArrowShot()
     {
         // One health every 0.06 s, for as many ticks as the health left after the hit.
-        float temp = health;
-        while (temp >= 0)
+        float ticksLeft = health;
+        while (ticksLeft >= 0)
         {
             if (dying)
                 break;
 
             health--;
-            temp--;
+            ticksLeft--;
 
             yield return new WaitForSeconds(0.06f);
         }

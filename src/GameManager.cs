@@ -725,11 +725,11 @@ public class GameManager : SingletonBehaviour<GameManager>
         }
 
         // The list always has at least one entry, so the random index is always valid.
-        GameObject g = giftsToSpawn[UnityEngine.Random.Range(0, giftsToSpawn.Count)];
+        GameObject giftPrefab = giftsToSpawn[UnityEngine.Random.Range(0, giftsToSpawn.Count)];
 
-        // Despite its name, this tracks the largest enemy x, with -5 as the floor. The gift drops
+        // This tracks the largest enemy x, with -5 as the floor. The gift drops
         // 2.7 above the rightmost live enemy, or at x -5 with y 0 when none is alive.
-        float minActiveEnemyX = -5f;
+        float maxActiveEnemyX = -5f;
         float y = 0f;
 
         for (int i = 0; i < activeEnemies.Count; i++)
@@ -738,15 +738,15 @@ public class GameManager : SingletonBehaviour<GameManager>
             if (activeEnemies[i])
             {
                 Vector3 pos = activeEnemies[i].transform.position;
-                if (minActiveEnemyX < pos.x)
+                if (maxActiveEnemyX < pos.x)
                 {
-                    minActiveEnemyX = pos.x;
+                    maxActiveEnemyX = pos.x;
                     y = pos.y;
                 }
             }
         }
 
-        Vector3 genPos = new Vector3(minActiveEnemyX, y + 2.7f, 0f);
+        Vector3 genPos = new Vector3(maxActiveEnemyX, y + 2.7f, 0f);
 
         // Dragon place thrown gift
         if (InventoryController.instance.CampaignMode)
@@ -758,16 +758,16 @@ public class GameManager : SingletonBehaviour<GameManager>
             }
         }
 
-        GameObject s = Instantiate(g, genPos, Quaternion.identity);
+        GameObject gift = Instantiate(giftPrefab, genPos, Quaternion.identity);
 
-        if (s.tag == "HelmetPrefab")
+        if (gift.tag == "HelmetPrefab")
         {
             HelmetType current = InventoryController.instance.CurrentHelmet;
             List<HelmetType> all = InventoryController.instance.AllHelmetTypes;
 
             // The gift helmet's sprite is found by the current helmet's position in
             // AllHelmetTypes, not by its enum value as in SetCurrentItems.
-            s.GetComponent<SpriteRenderer>().sprite = helmetSprites[all.IndexOf(current)];
+            gift.GetComponent<SpriteRenderer>().sprite = helmetSprites[all.IndexOf(current)];
         }
     }
 
@@ -777,12 +777,12 @@ public class GameManager : SingletonBehaviour<GameManager>
     /// </summary>
     void CreateNewHelmet()
     {
-        GameObject healmetTemp = Instantiate(giftPrefabs[4]);
-        Destroy(healmetTemp.transform.GetChild(0).gameObject);
+        GameObject newHelmet = Instantiate(giftPrefabs[4]);
+        Destroy(newHelmet.transform.GetChild(0).gameObject);
 
         HelmetType helmet = InventoryController.instance.CurrentHelmet;
-        healmetTemp.GetComponent<SpriteRenderer>().sprite = helmetSprites[(int)helmet];
-        PlayerShotHelmet(healmetTemp);
+        newHelmet.GetComponent<SpriteRenderer>().sprite = helmetSprites[(int)helmet];
+        PlayerShotHelmet(newHelmet);
     }
 
     /// <summary>
@@ -790,13 +790,13 @@ public class GameManager : SingletonBehaviour<GameManager>
     /// _ContinueGame and gift spawning look the helmet up by that name or check the head's child
     /// count.
     /// </summary>
-    public void PlayerShotHelmet(GameObject h)
+    public void PlayerShotHelmet(GameObject helmet)
     {
-        h.transform.SetParent(playerHead.transform);
-        h.transform.localPosition = new Vector3(-0.1259998f, 0.366f, -1f);
-        h.transform.rotation = playerHead.transform.rotation;
-        h.name = "helmet";
-        h.tag = "Helmet";
+        helmet.transform.SetParent(playerHead.transform);
+        helmet.transform.localPosition = new Vector3(-0.1259998f, 0.366f, -1f);
+        helmet.transform.rotation = playerHead.transform.rotation;
+        helmet.name = "helmet";
+        helmet.tag = "Helmet";
     }
 
     public void PlayerHealthPotion()
@@ -883,33 +883,33 @@ public class GameManager : SingletonBehaviour<GameManager>
 
         // The same amount table as _CoinGainAnim: 25, 50 for blue, 150 for red, doubled with
         // Coin_Magnet (for example red becomes 300). Both methods must stay in step.
-        int i = 25;
+        int coinAmount = 25;
         if (coin.tag == "CoinCaseBlue")
-            i = 50;
+            coinAmount = 50;
         else if (coin.tag == "CoinCaseRed")
-            i = 150;
+            coinAmount = 150;
 
         if (InventoryController.instance.CurrentItems.Contains(ItemType.Coin_Magnet))
-            i = i * 2;
+            coinAmount = coinAmount * 2;
 
         // Coins are credited only after the 0.7 s flight.
-        CoinAdd(i);
+        CoinAdd(coinAmount);
 
         Destroy(coin);
     }
 
     IEnumerator _CoinGainAnim(GameObject coin)
     {
-        int i = 25;
+        int coinAmount = 25;
         if (coin.tag == "CoinCaseBlue")
-            i = 50;
+            coinAmount = 50;
         else if (coin.tag == "CoinCaseRed")
-            i = 150;
+            coinAmount = 150;
 
         if (InventoryController.instance.CurrentItems.Contains(ItemType.Coin_Magnet))
-            i = i * 2;
+            coinAmount = coinAmount * 2;
 
-        string text = "" + i;
+        string text = "" + coinAmount;
         GameObject coinGain = Instantiate(coinGainTextPrefab, coin.transform.position, Quaternion.identity);
 
         coinGain.GetComponent<TextMesh>().text = text;
@@ -966,9 +966,9 @@ public class GameManager : SingletonBehaviour<GameManager>
 
         try
         {
-            int c = shield.transform.childCount;
+            int childCount = shield.transform.childCount;
 
-            for (int i = 0; i < c; i++)
+            for (int i = 0; i < childCount; i++)
             {
                 // Arrows stuck in the shield are destroyed. DetachChildren is needed because
                 // Destroy is deferred, and the children would otherwise remain under the shield
@@ -2134,12 +2134,12 @@ public class GameManager : SingletonBehaviour<GameManager>
         }
 
         // Whole seconds since the match began, shown as hh:mm:ss. Example: 3725 gives 01:02:05.
-        int sPT = (int)(Time.time - playTimeStart);
-        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed(sPT);
+        int secondsPlayed = (int)(Time.time - playTimeStart);
+        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed(secondsPlayed);
         playTimeStart = Time.time;
 
-        TimeSpan t = TimeSpan.FromSeconds(sPT);
-        string answer = string.Format("{0:D2}:{1:D2}:{2:D2}",
+        TimeSpan t = TimeSpan.FromSeconds(secondsPlayed);
+        string timePlayed = string.Format("{0:D2}:{1:D2}:{2:D2}",
             t.Hours,
             t.Minutes,
             t.Seconds);
@@ -2156,7 +2156,7 @@ public class GameManager : SingletonBehaviour<GameManager>
         coinsEarnedText.text = LocalizationManager.Instance.GetText("COINS_EARNED") + coinsEarned;
         coinsEarnedText.font = LocalizationManager.Instance.GetFont();
 
-        timePlayedText.text = LocalizationManager.Instance.GetText("TIME_PLAYED") + answer;
+        timePlayedText.text = LocalizationManager.Instance.GetText("TIME_PLAYED") + timePlayed;
         timePlayedText.font = LocalizationManager.Instance.GetFont();
     }
 
@@ -2369,10 +2369,10 @@ public class GameManager : SingletonBehaviour<GameManager>
 
             // Each arrow is given the rotation that matches its saved velocity. Only the z and w
             // parts are kept, for a 2D turn.
-            var inverseRotation = Quaternion.LookRotation(momentum, transform.TransformDirection(Vector3.up));
+            var flightRotation = Quaternion.LookRotation(momentum, transform.TransformDirection(Vector3.up));
 
-            var a = Instantiate(enemyArrowStatePrefab, arrowPos, new Quaternion(0f, 0f, inverseRotation.z, inverseRotation.w));
-            a.GetComponent<Rigidbody2D>().velocity = momentum;
+            var arrow = Instantiate(enemyArrowStatePrefab, arrowPos, new Quaternion(0f, 0f, flightRotation.z, flightRotation.w));
+            arrow.GetComponent<Rigidbody2D>().velocity = momentum;
         }
     }
 
@@ -2401,15 +2401,15 @@ public class GameManager : SingletonBehaviour<GameManager>
 
         EncryptedPlayerPrefs.SetInt("StateNumOfEnemies", activeEnemies.Count);
 
-        var ea = GameObject.FindGameObjectsWithTag("EnemyArrow");
+        var enemyArrows = GameObject.FindGameObjectsWithTag("EnemyArrow");
 
-        Debug.Log("eas length:  " + ea.Length);
+        Debug.Log("eas length:  " + enemyArrows.Length);
 
         int cnt = 0;
 
-        for (int i = 0; i < ea.Length; i++)
+        for (int i = 0; i < enemyArrows.Length; i++)
         {
-            var rb = ea[i].GetComponent<Rigidbody2D>();
+            var rb = enemyArrows[i].GetComponent<Rigidbody2D>();
 
             // Only arrows still in flight are saved. Kinematic ones are stuck in targets.
             if (!rb.isKinematic)
@@ -2480,10 +2480,10 @@ public class GameManager : SingletonBehaviour<GameManager>
             Vector3 arrowPos = new Vector3(posX, posY, 1f);
             Vector2 momentum = new Vector2(velX, velY);
 
-            var inverseRotation = Quaternion.LookRotation(momentum, transform.TransformDirection(Vector3.up));
+            var flightRotation = Quaternion.LookRotation(momentum, transform.TransformDirection(Vector3.up));
 
-            var a = Instantiate(enemyArrowStatePrefab, arrowPos, new Quaternion(0f, 0f, inverseRotation.z, inverseRotation.w));
-            a.GetComponent<Rigidbody2D>().velocity = momentum;
+            var arrow = Instantiate(enemyArrowStatePrefab, arrowPos, new Quaternion(0f, 0f, flightRotation.z, flightRotation.w));
+            arrow.GetComponent<Rigidbody2D>().velocity = momentum;
         }
     }
 
@@ -2510,15 +2510,15 @@ public class GameManager : SingletonBehaviour<GameManager>
 
         EncryptedPlayerPrefs.SetInt("StateCampaignNumOfEnemies", activeEnemies.Count);
 
-        var ea = GameObject.FindGameObjectsWithTag("EnemyArrow");
+        var enemyArrows = GameObject.FindGameObjectsWithTag("EnemyArrow");
 
-        Debug.Log("eas length:  " + ea.Length);
+        Debug.Log("eas length:  " + enemyArrows.Length);
 
         int cnt = 0;
 
-        for (int i = 0; i < ea.Length; i++)
+        for (int i = 0; i < enemyArrows.Length; i++)
         {
-            var rb = ea[i].GetComponent<Rigidbody2D>();
+            var rb = enemyArrows[i].GetComponent<Rigidbody2D>();
 
             if (!rb.isKinematic)
             {
@@ -2555,8 +2555,7 @@ public class GameManager : SingletonBehaviour<GameManager>
             SingletonBehaviour<BGMusicController>.instance.VolumeOn();
         }
 
-        int sPT = (int)(Time.time - playTimeStart);
-        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed(sPT);
+        SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed((int)(Time.time - playTimeStart));
     }
 
     GameObject pstart;

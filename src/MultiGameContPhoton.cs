@@ -473,9 +473,9 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         activeArrow = PhotonNetwork.Instantiate(arrowPrefab.name, arrowSpawnPos, Quaternion.identity, 0);
 
         // set arrow sprite
-        int i = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
+        int bowId = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
         // The arrow sprite is indexed by the current bow type, not by the arrow type.
-        activeArrow.GetComponent<SpriteRenderer>().sprite = arrowRightSprites[i];
+        activeArrow.GetComponent<SpriteRenderer>().sprite = arrowRightSprites[bowId];
 
         // set volume mute or not
         int sfxOn = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
@@ -518,8 +518,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         playerBow.transform.SetParent(player.transform);
         playerBow.transform.localPosition = new Vector3(-.23f, .45f, -1f);
         playerBow.GetComponent<SpriteRenderer>().sprite = emptyBow;
-        int n = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
-        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[n];
+        int bowId = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
+        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[bowId];
         if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Flamed)
             playerBow.transform.Find("Arrow").Find("fireAnim").gameObject.SetActive(true);
         else if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Strong)
@@ -537,8 +537,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         playerBow.transform.localPosition = new Vector3(-.23f, .45f, -1f);
         SingletonBehaviour<SoundController>.instance.PlayYayGerme1Sound(0f);
         playerBow.GetComponent<SpriteRenderer>().sprite = bow1;
-        int n = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
-        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[n];
+        int bowId = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
+        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[bowId];
         if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Flamed)
             playerBow.transform.Find("Arrow").Find("fireAnim").gameObject.SetActive(true);
         else if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Strong)
@@ -554,8 +554,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         playerBow.transform.localPosition = new Vector3(-.23f, .45f, -1f);
         SingletonBehaviour<SoundController>.instance.PlayYayGerme2Sound(0f);
         playerBow.GetComponent<SpriteRenderer>().sprite = bow2;
-        int n = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
-        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[n];
+        int bowId = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
+        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[bowId];
         if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Flamed)
             playerBow.transform.Find("Arrow").Find("fireAnim").gameObject.SetActive(true);
         else if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Strong)
@@ -571,8 +571,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         playerBow.transform.localPosition = new Vector3(-.23f, .45f, -1f);
         SingletonBehaviour<SoundController>.instance.PlayYayGerme3Sound(0f);
         playerBow.GetComponent<SpriteRenderer>().sprite = bow3;
-        int n = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
-        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[n];
+        int bowId = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
+        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[bowId];
         if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Flamed)
             playerBow.transform.Find("Arrow").Find("fireAnim").gameObject.SetActive(true);
         else if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Strong)
@@ -588,8 +588,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         playerBow.transform.localPosition = new Vector3(-.23f, .45f, -1f);
         SingletonBehaviour<SoundController>.instance.PlayYayGerme4Sound(0f);
         playerBow.GetComponent<SpriteRenderer>().sprite = bow4;
-        int n = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
-        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[n];
+        int bowId = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
+        playerBow.transform.Find("Arrow").GetComponent<SpriteRenderer>().sprite = arrowUpSprites[bowId];
         if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Flamed)
             playerBow.transform.Find("Arrow").Find("fireAnim").gameObject.SetActive(true);
         else if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Strong)
@@ -616,8 +616,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         enemyBow.transform.localPosition = new Vector3(0.014f, .466f, -1f);
         SingletonBehaviour<SoundController>.instance.PlayYayGerme1Sound(0f);
         enemyBow.GetComponent<SpriteRenderer>().sprite = enemyBow1;
-        int n = (int)enemyBowType;
-        enemyBow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowDownSprites[n];
+        int bowId = (int)enemyBowType;
+        enemyBow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowDownSprites[bowId];
         // set arrow fire buff
         if (enemyArrowType == ArrowType.Flamed)
             enemyBow.transform.Find("arrow").Find("fireAnim").gameObject.SetActive(true);
@@ -633,8 +633,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         enemyBow.transform.localPosition = new Vector3(0.014f, .466f, -1f);
         SingletonBehaviour<SoundController>.instance.PlayYayGerme2Sound(0f);
         enemyBow.GetComponent<SpriteRenderer>().sprite = enemyBow2;
-        int n = (int)enemyBowType;
-        enemyBow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowDownSprites[n];
+        int bowId = (int)enemyBowType;
+        enemyBow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowDownSprites[bowId];
         // set arrow fire buff
         if (enemyArrowType == ArrowType.Flamed)
             enemyBow.transform.Find("arrow").Find("fireAnim").gameObject.SetActive(true);
@@ -650,8 +650,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         enemyBow.transform.localPosition = new Vector3(0.014f, .466f, -1f);
         SingletonBehaviour<SoundController>.instance.PlayYayGerme3Sound(0f);
         enemyBow.GetComponent<SpriteRenderer>().sprite = enemyBow3;
-        int n = (int)enemyBowType;
-        enemyBow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowDownSprites[n];
+        int bowId = (int)enemyBowType;
+        enemyBow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowDownSprites[bowId];
         // set arrow fire buff
         if (enemyArrowType == ArrowType.Flamed)
             enemyBow.transform.Find("arrow").Find("fireAnim").gameObject.SetActive(true);
@@ -667,8 +667,8 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
         enemyBow.transform.localPosition = new Vector3(0.014f, .466f, -1f);
         SingletonBehaviour<SoundController>.instance.PlayYayGerme4Sound(0f);
         enemyBow.GetComponent<SpriteRenderer>().sprite = enemyBow4;
-        int n = (int)enemyBowType;
-        enemyBow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowDownSprites[n];
+        int bowId = (int)enemyBowType;
+        enemyBow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = arrowDownSprites[bowId];
         // set arrow fire buff
         if (enemyArrowType == ArrowType.Flamed)
             enemyBow.transform.Find("arrow").Find("fireAnim").gameObject.SetActive(true);
@@ -786,31 +786,31 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
     IEnumerator _FlamedArrowShotPlayer()
     {
         Vector3 oldPos = player.transform.position;
-        float temp = playerHealth;
+        float ticksLeft = playerHealth;
         // The burn takes 1 health every 0.06 s for as long as the health held at the start. It
         // stops when the target starts dying or is moved, and a moved target means a new round. A
         // target at 50 health burns for about 3 s, and health can go below zero.
-        while (temp >= 0)
+        while (ticksLeft >= 0)
         {
             playerHealth--;
             yield return new WaitForSeconds(0.06f);
             if (isPlayerDying || player.transform.position != oldPos)
                 break;
-            temp--;
+            ticksLeft--;
         }
     }
 
     IEnumerator _FlamedArrowShotEnemy()
     {
         Vector3 oldPos = enemy.transform.position;
-        float temp = enemyHealth;
-        while (temp >= 0)
+        float ticksLeft = enemyHealth;
+        while (ticksLeft >= 0)
         {
             enemyHealth--;
             yield return new WaitForSeconds(0.06f);
             if (isEnemyDying || enemy.transform.position != oldPos)
                 break;
-            temp--;
+            ticksLeft--;
         }
     }
 
@@ -1128,9 +1128,9 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton>
 
     public void CoinAdd(int n)
     {
-        int o = EncryptedPlayerPrefs.GetInt("CoinCount", 0);
-        o += n;
-        EncryptedPlayerPrefs.SetInt("CoinCount", o);
+        int coinsCnt = EncryptedPlayerPrefs.GetInt("CoinCount", 0);
+        coinsCnt += n;
+        EncryptedPlayerPrefs.SetInt("CoinCount", coinsCnt);
     }
 
     void Back2Lobby(string goText, bool win, bool draw)

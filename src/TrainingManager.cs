@@ -392,11 +392,11 @@ public class TrainingManager : SingletonBehaviour<TrainingManager>
     {
         isSadakAnimPlaying = true;
 
-        GameObject temp = Instantiate(playerStartArrow);
+        GameObject startArrow = Instantiate(playerStartArrow);
 
         if (activeArrowSpriteIndex != -1)
         {
-            temp.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = SingletonBehaviour<UITraining>.instance.ArrowSprites[activeArrowSpriteIndex];
+            startArrow.transform.Find("arrow").GetComponent<SpriteRenderer>().sprite = SingletonBehaviour<UITraining>.instance.ArrowSprites[activeArrowSpriteIndex];
         }
 
         playerBow.transform.Find("upperArmRight").gameObject.SetActive(false);
@@ -406,7 +406,7 @@ public class TrainingManager : SingletonBehaviour<TrainingManager>
 
         yield return new WaitForSeconds(arrowStartAnimTime);
 
-        Destroy(temp);
+        Destroy(startArrow);
 
         playerBow.transform.Find("upperArmRight").gameObject.SetActive(true);
         playerBow.transform.Find("lowerArmRight").gameObject.SetActive(true);
@@ -649,12 +649,12 @@ public class TrainingManager : SingletonBehaviour<TrainingManager>
         // The burn runs for as many ticks as the dummy had health when it was hit, and each tick
         // takes one point. For example, 50 health left after a body shot gives 51 ticks, 0.06
         // seconds apart, about 3 seconds in all, so the burn itself brings health to -1.
-        float temp = samanHealth;
+        float ticksLeft = samanHealth;
         
         // Every flaming hit starts its own coroutine, so two burns can overlap and drain two
         // points per tick. A burn stops early only when dying is set. After a respawn, an old burn
         // keeps draining the new dummy until its own count runs out.
-        while (temp >= 0)
+        while (ticksLeft >= 0)
         {
             if (dying)
             {
@@ -664,7 +664,7 @@ public class TrainingManager : SingletonBehaviour<TrainingManager>
             // Health can go below zero here. Update checks for zero or less every frame and starts
             // the kill, which sets dying and ends this loop.
             samanHealth--;
-            temp--;
+            ticksLeft--;
 
             yield return new WaitForSeconds(0.06f);
         }

@@ -72,10 +72,10 @@ public class TutorialArrow : MonoBehaviour {
                 // mouse calls below, which Unity feeds from touches by default.
                 if (Input.touchCount > 1) {
                     //multitouch       
-                    Touch[] touch = Input.touches;
+                    Touch[] touches = Input.touches;
                     for (int i = 0; i < Input.touchCount; i++) {
-                        Vector3 pos = Camera.main.ScreenToWorldPoint(touch[i].position);
-                        if (touch[i].phase == TouchPhase.Began && pos.x < 0) {
+                        Vector3 pos = Camera.main.ScreenToWorldPoint(touches[i].position);
+                        if (touches[i].phase == TouchPhase.Began && pos.x < 0) {
                             // Only the left half (x < 0) counts. The top-left region (x < -3.5, y
                             // > 3) is skipped, so touches there never start, aim or release a
                             // shot. If several touches begin in one frame, the last one wins the
@@ -85,7 +85,7 @@ public class TutorialArrow : MonoBehaviour {
                             }
                             touchStartPos = new Vector3(pos.x, pos.y, 0f);
                         }
-                        if (touch[i].phase == TouchPhase.Ended && pos.x < 0) {
+                        if (touches[i].phase == TouchPhase.Ended && pos.x < 0) {
                             if (pos.x < -3.5 && pos.y > 3) {
                                 continue;
                             }
@@ -97,7 +97,7 @@ public class TutorialArrow : MonoBehaviour {
                                 SingletonBehaviour<TutorialManager>.instance.BowEmpty();
                             }
                         }
-                        if (touch[i].phase == TouchPhase.Moved && pos.x < 0) {
+                        if (touches[i].phase == TouchPhase.Moved && pos.x < 0) {
                             if (pos.x < -3.5 && pos.y > 3) {
                                 continue;
                             }
@@ -262,16 +262,16 @@ public class TutorialArrow : MonoBehaviour {
         var direction = transform.right;
         // Recomputed from the final release point and clamped to 10–30. A 0.3-unit drag gives 6,
         // raised to 10.
-        float trajectorySpeed = (Vector3.Distance(touchStartPos, touchEndPos) * 20);
-        if (trajectorySpeed > maxSpeed) {
-            trajectorySpeed = maxSpeed;
-        } else if (trajectorySpeed < minSpeed) {
-            trajectorySpeed = minSpeed;
+        float throwSpeed = (Vector3.Distance(touchStartPos, touchEndPos) * 20);
+        if (throwSpeed > maxSpeed) {
+            throwSpeed = maxSpeed;
+        } else if (throwSpeed < minSpeed) {
+            throwSpeed = minSpeed;
         }
 
         rigidBody.isKinematic = false;
         // ForceMode2D.Force applied once changes velocity by force × fixed timestep / mass.
-        rigidBody.AddForce(direction * trajectorySpeed, ForceMode2D.Force);
+        rigidBody.AddForce(direction * throwSpeed, ForceMode2D.Force);
         SingletonBehaviour<SoundController>.instance.PlayArrowThrowSound();
         isThrown = true;
         LeanTween.alpha(this.gameObject, 1, 0);
