@@ -62,11 +62,11 @@ public class FogUnlockTimer : MonoBehaviour
             // is used both when saving and when comparing.
             string[] st = startTime.Split(new string[] { "," }, System.StringSplitOptions.None);
 
-            System.DateTime timeOpenCampaignOff = new System.DateTime(int.Parse(st[0]), int.Parse(st[1]), int.Parse(st[2]), int.Parse(st[3]), int.Parse(st[4]), int.Parse(st[5]));
-            System.DateTime oldDate = timeOpenCampaignOff.AddSeconds(timeInterval);
+            System.DateTime startDate = new System.DateTime(int.Parse(st[0]), int.Parse(st[1]), int.Parse(st[2]), int.Parse(st[3]), int.Parse(st[4]), int.Parse(st[5]));
+            System.DateTime unlockDate = startDate.AddSeconds(timeInterval);
 
             System.DateTime currentDate = System.DateTime.Now;
-            System.TimeSpan difference = oldDate.Subtract(currentDate);
+            System.TimeSpan difference = unlockDate.Subtract(currentDate);
 
             return difference.TotalSeconds;
         }

@@ -113,14 +113,14 @@ public class IUMainMenu : SingletonBehaviour<IUMainMenu>
 	void RateCheck()
 	{
 		ratePanel.SetActive(false);
-		System.DateTime firstDayOfAppIe = System.DateTime.Now;
-		if (firstDayOfAppIe == System.DateTime.MinValue)
+		System.DateTime now = System.DateTime.Now;
+		if (now == System.DateTime.MinValue)
 		{
 
 		}
 		else
 		{
-			int currentDay = firstDayOfAppIe.DayOfYear;
+			int currentDay = now.DayOfYear;
 			int userDays = EncryptedPlayerPrefs.GetInt("UserDays", 0);
 			int lastPromptUserDays = EncryptedPlayerPrefs.GetInt("LastPromptUserDays", 0);
 
@@ -141,14 +141,14 @@ public class IUMainMenu : SingletonBehaviour<IUMainMenu>
 			}
 			int gameRunCount = EncryptedPlayerPrefs.GetInt("GameRunCount", 0);
 			int rateCount = EncryptedPlayerPrefs.GetInt("ShowRatePanel", 0);
-			int hoursPlayed = EncryptedPlayerPrefs.GetInt("HoursPlayed", 0);
+			int secondsPlayed = EncryptedPlayerPrefs.GetInt("HoursPlayed", 0);
 			if (rateCount != -1)
 			{
 
 				// The remote value is scaled by 60 before the comparison with HoursPlayed, so a
 				// remote 3 gives 180. A result of zero or less turns this path off.
 				int rateScreenShowTime = FirebaseController.instance.GetRateScreenShowTime() * 60;
-				if (rateScreenShowTime > 0 && hoursPlayed >= rateScreenShowTime)
+				if (rateScreenShowTime > 0 && secondsPlayed >= rateScreenShowTime)
 				{
 					// The first prompt needs no gap. Later ones need more than 2 days of use since
 					// the last prompt.
@@ -166,7 +166,7 @@ public class IUMainMenu : SingletonBehaviour<IUMainMenu>
 				// This path works without the remote threshold. It needs more than 2 use days
 				// since the last prompt and either more than 9 runs or HoursPlayed above 540.
 				if (userDays - lastPromptUserDays > 2 && (gameRunCount > 9
-					|| hoursPlayed > 540))
+					|| secondsPlayed > 540))
 				{
 					if (rateCount < 3)
 					{
@@ -300,8 +300,8 @@ public class IUMainMenu : SingletonBehaviour<IUMainMenu>
 
 	public void MusicButtonPressed()
 	{
-		int val = EncryptedPlayerPrefs.GetInt("MusicOn", 1);
-		if (val == 0)
+		int musicOn = EncryptedPlayerPrefs.GetInt("MusicOn", 1);
+		if (musicOn == 0)
 		{
 			EncryptedPlayerPrefs.SetInt("MusicOn", 1);
 			musicButtonImage.sprite = soundOn;
@@ -317,8 +317,8 @@ public class IUMainMenu : SingletonBehaviour<IUMainMenu>
 
 	public void SFXButtonPressed()
 	{
-		int val = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
-		if (val == 0)
+		int sfxOn = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
+		if (sfxOn == 0)
 		{
 			EncryptedPlayerPrefs.SetInt("SFXOn", 1);
 			// SFX changes only the stored flag and the sprite; nothing is muted here.

@@ -42,43 +42,43 @@ public class LocalNotificationController : SingletonBehaviour<LocalNotificationC
         NotificationManager.SendCustom(notificationParams);
     }
     public void SetNextDayNotification() {
-        DateTime firestTime = GetNextNotificationTime();
+        DateTime notificationTime = GetNextNotificationTime();
         // Measured from the current moment, not midnight; e.g. two days ahead at 18:55, called at
         // 10:00, gives a delay of 2 days 8h55m.
-        TimeSpan span = firestTime - DateTime.Now;
+        TimeSpan span = notificationTime - DateTime.Now;
         NotificationManager.SendWithAppIcon(span, LocalizationManager.Instance.GetText("LOCAL_NOTIF_TITLE"), LocalizationManager.Instance.GetText("LOCAL_NOTIF_TEXT"), new Color32(232, 78, 46, 255), NotificationIcon.Diamond);
     }
 
     private DateTime GetClosestSaturday() {
-        DateTime nowTime = DateTime.Today;
-        DateTime notifTime = DateTime.Now;
+        DateTime saturday = DateTime.Today;
+        DateTime now = DateTime.Now;
         // Once today's 18:55 has passed, today is skipped.
-        if (notifTime.TimeOfDay >= new TimeSpan(18, 55, 0)) {
-            nowTime = nowTime.AddDays(1);
+        if (now.TimeOfDay >= new TimeSpan(18, 55, 0)) {
+            saturday = saturday.AddDays(1);
         }
-        while (nowTime.DayOfWeek != DayOfWeek.Saturday)
+        while (saturday.DayOfWeek != DayOfWeek.Saturday)
         {
-            nowTime = nowTime.AddDays(1);
+            saturday = saturday.AddDays(1);
         }
         
         // The day is a midnight value, so adding 18h55m gives 18:55 on that day.
-        nowTime =  nowTime.AddHours(18);
-        nowTime = nowTime.AddMinutes(55);
-        return nowTime;
+        saturday =  saturday.AddHours(18);
+        saturday = saturday.AddMinutes(55);
+        return saturday;
     }
 
     private DateTime GetNextNotificationTime() {
 
-        DateTime nowTime = DateTime.Today;
+        DateTime today = DateTime.Today;
         DateTime finalTime;
-        DateTime nowDate = DateTime.Now;
+        DateTime now = DateTime.Now;
 
         // The day count comes from FirebaseController, with 1 passed in; on a Thursday one extra
         // day is added, so with 1 the reminder lands on Saturday 18:55.
         int localNotifAfterDays = FirebaseController.instance.GetLocalNotifAfterDaysValue(1);
-        if (nowDate.DayOfWeek == DayOfWeek.Thursday)
+        if (now.DayOfWeek == DayOfWeek.Thursday)
         {
-            finalTime = nowTime.AddDays(localNotifAfterDays + 1);
+            finalTime = today.AddDays(localNotifAfterDays + 1);
 
             finalTime = finalTime.AddHours(18);
             finalTime = finalTime.AddMinutes(55);
@@ -86,7 +86,7 @@ public class LocalNotificationController : SingletonBehaviour<LocalNotificationC
         }
         else
         {
-            finalTime = nowTime.AddDays(localNotifAfterDays);
+            finalTime = today.AddDays(localNotifAfterDays);
             finalTime = finalTime.AddHours(18);
             finalTime = finalTime.AddMinutes(55);
             return finalTime;

@@ -133,10 +133,10 @@ public class OwnAdController : SingletonBehaviour<OwnAdController>
         if (promoteAppBundleID != string.Empty)
         {
             // The banner image is expected at the server URL plus the bundle ID plus ".png".
-            string url2 = serverURL + promoteAppBundleID + ".png";
-            Debug.Log("url: " + url2);
+            string imageURL = serverURL + promoteAppBundleID + ".png";
+            Debug.Log("url: " + imageURL);
 
-            WWW www = new WWW(url2);
+            WWW www = new WWW(imageURL);
             yield return www;
 
             if (www.error == null)

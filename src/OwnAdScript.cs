@@ -106,9 +106,9 @@ public class OwnAdScript : SingletonBehaviour<OwnAdScript>
 
 	public bool IsAppInstalled(string bundleID)
 	{
-		AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaObject packageManager = ca.Call<AndroidJavaObject>("getPackageManager");
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject packageManager = activity.Call<AndroidJavaObject>("getPackageManager");
 		Debug.Log(" ********LaunchOtherApp ");
 		AndroidJavaObject launchIntent = null;
 		try

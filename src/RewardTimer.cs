@@ -52,35 +52,36 @@ public class RewardTimer : MonoBehaviour
 
     /// <summary>
     /// Returns the seconds left until the stored start time plus timeInterval; this is negative
-    /// once the period has passed. pTime receives the whole seconds elapsed since the start. If no
-    /// start time is stored, or the scene is neither campaign map, it returns 0 and pTime stays 0.
-    /// It also reloads timeInterval from prefs each call, defaulting to 21600.
+    /// once the period has passed. elapsedSeconds receives the whole seconds elapsed since the
+    /// start. If no start time is stored, or the scene is neither campaign map, it returns 0 and
+    /// elapsedSeconds stays 0. It also reloads timeInterval from prefs each call, defaulting to
+    /// 21600.
     /// </summary>
-    double GetRemainingTime(out int pTime)
+    double GetRemainingTime(out int elapsedSeconds)
     {
-        string gameStartTime = String.Empty;
+        string startTime = String.Empty;
         if (SceneManager.GetActiveScene().name == "CampaignMapA")
         {
-            gameStartTime = EncryptedPlayerPrefs.GetString("Campaign_A_Town" + townNo + "StartTime", string.Empty);
+            startTime = EncryptedPlayerPrefs.GetString("Campaign_A_Town" + townNo + "StartTime", string.Empty);
             timeInterval = EncryptedPlayerPrefs.GetFloat("Campaign_A_Town" + townNo + "TimeInterval", 21600);
         }
         else if (SceneManager.GetActiveScene().name == "CampaignMap")
         {
-            gameStartTime = EncryptedPlayerPrefs.GetString("CampaignTown" + townNo + "StartTime", string.Empty);
+            startTime = EncryptedPlayerPrefs.GetString("CampaignTown" + townNo + "StartTime", string.Empty);
             timeInterval = EncryptedPlayerPrefs.GetFloat("CampaignTown" + townNo + "TimeInterval", 21600);
         }
-        pTime = 0;
-        if (gameStartTime != string.Empty)
+        elapsedSeconds = 0;
+        if (startTime != string.Empty)
         {
-            string[] tokens = gameStartTime.Split(new[] { "," }, StringSplitOptions.None);
+            string[] tokens = startTime.Split(new[] { "," }, StringSplitOptions.None);
             // Expects the "year,month,day,hour,minute,second" local-time format written below.
             // Other text makes int.Parse or the DateTime constructor throw.
-            DateTime LoginDate = new DateTime(int.Parse(tokens[0]), int.Parse(tokens[1]), int.Parse(tokens[2]), int.Parse(tokens[3]), int.Parse(tokens[4]), int.Parse(tokens[5]));
+            DateTime startDate = new DateTime(int.Parse(tokens[0]), int.Parse(tokens[1]), int.Parse(tokens[2]), int.Parse(tokens[3]), int.Parse(tokens[4]), int.Parse(tokens[5]));
 
-            TimeSpan t = DateTime.Now.Subtract(LoginDate);
-            pTime = (int)t.TotalSeconds;
+            TimeSpan t = DateTime.Now.Subtract(startDate);
+            elapsedSeconds = (int)t.TotalSeconds;
 
-            t = LoginDate.AddSeconds(timeInterval).Subtract(DateTime.Now);
+            t = startDate.AddSeconds(timeInterval).Subtract(DateTime.Now);
             return t.TotalSeconds;
         }
         else
@@ -92,8 +93,8 @@ public class RewardTimer : MonoBehaviour
 
     bool Check4AutoCollect(bool isStartCheck)
     {
-        int pTimeRemaining;
-        timeRemaining = GetRemainingTime(out pTimeRemaining);
+        int elapsedSeconds;
+        timeRemaining = GetRemainingTime(out elapsedSeconds);
         int autoCollectLevel = 0;
 
         if (SceneManager.GetActiveScene().name == "CampaignMapA")
@@ -109,7 +110,7 @@ public class RewardTimer : MonoBehaviour
         {
             // Auto-collect only pays once more than a full interval has passed since the stored
             // start.
-            if (pTimeRemaining - timeInterval > 0)
+            if (elapsedSeconds - timeInterval > 0)
             {
                 // On the start check, coins are only summed into AutoCollectedCoins for other code
                 // to read, with no animation. Later checks play the coin animation directly.
@@ -161,10 +162,10 @@ public class RewardTimer : MonoBehaviour
                 }
                 // The first elapsed period was paid above, so only the periods after it are
                 // counted here.
-                pTimeRemaining -= (int)timeInterval;
+                elapsedSeconds -= (int)timeInterval;
 
-                int remTimeRemaining = pTimeRemaining % (int)timeInterval;
-                int coinCount = Mathf.FloorToInt(pTimeRemaining / timeInterval);
+                int leftoverSeconds = elapsedSeconds % (int)timeInterval;
+                int coinCount = Mathf.FloorToInt(elapsedSeconds / timeInterval);
                 if (coinCount > 0)
                 {
                     if (isStartCheck)
@@ -193,13 +194,13 @@ public class RewardTimer : MonoBehaviour
 
                         }
                     }
-                    remTimeRemaining = pTimeRemaining % (int)timeInterval;
+                    leftoverSeconds = elapsedSeconds % (int)timeInterval;
                 }
                 // Backdates the new start by the leftover seconds so a partly elapsed period
                 // carries over. Example: interval 21600 and 50000 elapsed gives 28400 after the
                 // first period, then 1 extra coin batch and a 6800 remainder. The new start is now
                 // minus 6800, leaving 14800 on the timer.
-                DateTime t = DateTime.Now.Subtract(TimeSpan.FromSeconds(remTimeRemaining));
+                DateTime t = DateTime.Now.Subtract(TimeSpan.FromSeconds(leftoverSeconds));
                 string newStartTime = t.Year + "," + t.Month + "," + t.Day + "," + t.Hour + "," + t.Minute + "," + t.Second;
 
                 if (SceneManager.GetActiveScene().name == "CampaignMapA")

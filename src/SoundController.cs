@@ -209,39 +209,39 @@ public class SoundController : SingletonBehaviour<SoundController>
     /// setting as it was when it was requested. Any stored value other than 1 mutes it, and a
     /// missing key counts as on.
     /// </summary>
-    IEnumerator _PlaySound(AudioClip ac, float waitTime)
+    IEnumerator _PlaySound(AudioClip clip, float waitTime)
     {
-        int val = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
+        int sfxOn = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
         yield return new WaitForSeconds(waitTime);
         // PlayOneShot layers clips on the shared source instead of replacing the one already
         // playing.
-        if (val == 1)
-            source.PlayOneShot(ac);
+        if (sfxOn == 1)
+            source.PlayOneShot(clip);
     }
-    IEnumerator _PlaySoundArrowThrow(AudioClip ac, float waitTime)
+    IEnumerator _PlaySoundArrowThrow(AudioClip clip, float waitTime)
     {
-        int val = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
+        int sfxOn = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
         yield return new WaitForSeconds(waitTime);
-        if (val == 1)
-            sourceArrowThrow.PlayOneShot(ac);
+        if (sfxOn == 1)
+            sourceArrowThrow.PlayOneShot(clip);
     }
     /// <summary>
     /// Cheering is dropped, not queued, while another cheer is still playing on this source, so
     /// overlapping calls give only one cheer at a time.
     /// </summary>
-    IEnumerator _PlaySoundGerme(AudioClip ac, float waitTime)
+    IEnumerator _PlaySoundGerme(AudioClip clip, float waitTime)
     {
-        int val = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
+        int sfxOn = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
         yield return new WaitForSeconds(waitTime);
-        if (val == 1 && !sourceYayGerme.isPlaying)
-            sourceYayGerme.PlayOneShot(ac);
+        if (sfxOn == 1 && !sourceYayGerme.isPlaying)
+            sourceYayGerme.PlayOneShot(clip);
     }
-    IEnumerator _PlaySoundVictory(AudioClip ac, float waitTime)
+    IEnumerator _PlaySoundVictory(AudioClip clip, float waitTime)
     {
-        int val = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
+        int sfxOn = EncryptedPlayerPrefs.GetInt("SFXOn", 1);
         yield return new WaitForSeconds(waitTime);
-        if (val == 1)
-            victoryDefeat.PlayOneShot(ac);
+        if (sfxOn == 1)
+            victoryDefeat.PlayOneShot(clip);
     }
 
     /// <summary>

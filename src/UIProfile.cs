@@ -223,11 +223,11 @@ public class UIProfile : SingletonBehaviour<UIProfile>
         CoinsSpentText.font = LocalizationManager.Instance.GetFont();
 
         // Hours Played
-        int hourPlayed = EncryptedPlayerPrefs.GetInt("HoursPlayed", 0);
+        int secondsPlayed = EncryptedPlayerPrefs.GetInt("HoursPlayed", 0);
 
         // Whole hours, minutes and seconds are each shown to at least two digits, so 90061
         // seconds appears as 25:01:01.
-        TimeSpan t = TimeSpan.FromSeconds(hourPlayed);
+        TimeSpan t = TimeSpan.FromSeconds(secondsPlayed);
         string timePlayed = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)t.TotalHours, t.Minutes, t.Seconds);
 
         HoursPlayedText.text = LocalizationManager.Instance.GetText("HOURS_PLAYED") + timePlayed;
@@ -334,7 +334,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
 
         for (int i = 0; i < target.transform.childCount; ++i)
         {
-            GameObject tempObj = target.transform.GetChild(i).gameObject;
+            GameObject child = target.transform.GetChild(i).gameObject;
             bool notOwned = false;
 
             switch (activeIndex)
@@ -407,8 +407,8 @@ public class UIProfile : SingletonBehaviour<UIProfile>
             // have.
             if (notOwned)
             {
-                tempObj.GetComponent<Button>().enabled = false;
-                tempObj.GetComponent<Image>().color = new Color(1, 1, 1, 0.2f);
+                child.GetComponent<Button>().enabled = false;
+                child.GetComponent<Image>().color = new Color(1, 1, 1, 0.2f);
             }
         }
 
