@@ -1688,7 +1688,7 @@ public class GameManager : SingletonBehaviour<GameManager>
         enemyDragon = Resources.Load("Single/Dragon1") as GameObject;
         GameObject dragon = Instantiate(enemyDragon);
         activeEnemies.Add(dragon);
-        availableSpawnIndexes.Remove(0);
+        availableSpawnIndexes.Remove(Enemies.DRAGON);
         enemyInstantiateTime = Time.time;
 
         shieldUse = 1;

@@ -187,7 +187,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
             else if (i < freeSlots)
             {
                 currentItemImages[i].gameObject.SetActive(true);
-                currentItemImages[i].sprite = itemSprites[0];
+                currentItemImages[i].sprite = itemSprites[(int)ItemType.Null];
 
                 if (i > 0)
                 {
@@ -420,7 +420,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
         // Character 0 falls back to the first entry of each sprite array; other characters use
         // fixed offsets into the same arrays, so character 1 takes bow sprite 9, armour sprite 8
         // and helmet sprite 12.
-        if (index == 0)
+        if (index == (int)CharacterType.Earth1)
         {
             bowSR.sprite = bowSprites[0];
             arrowSR.sprite = arrowSprites[0];
@@ -447,7 +447,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
         // back to character 0, resetting its bow, armour and helmet sprites.
         if (index != 8 && InventoryController.instance.CurrentCharacter != CharacterType.Earth1)
         {
-            ButtonCharacters(0);
+            ButtonCharacters((int)CharacterType.Earth1);
         }
 
         bowSR.sprite = bowSprites[index];
@@ -462,7 +462,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
         // Equipping a helmet reverts the character to 0 first, then overrides that helmet sprite.
         if (InventoryController.instance.CurrentCharacter != CharacterType.Earth1)
         {
-            ButtonCharacters(0);
+            ButtonCharacters((int)CharacterType.Earth1);
         }
 
         helmetSR.sprite = helmetSprites[index];
@@ -474,7 +474,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
     {
         if (InventoryController.instance.CurrentCharacter != CharacterType.Earth1)
         {
-            ButtonCharacters(0);
+            ButtonCharacters((int)CharacterType.Earth1);
         }
 
         armorSR.sprite = armorSprites[index];
@@ -488,7 +488,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
         SoundController.instance.PlayButtonClickSound();
 
         // Index 1 shows the fire effect and index 2 the strong effect; any other index hides both.
-        if (index == 1)
+        if (index == (int)ArrowType.Flamed)
         {
             arrowFireAnim.SetActive(true);
         }
@@ -497,7 +497,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
             arrowFireAnim.SetActive(false);
         }
 
-        if (index == 2)
+        if (index == (int)ArrowType.Strong)
         {
             arrowStrongAnim.SetActive(true);
         }

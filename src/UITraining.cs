@@ -135,21 +135,21 @@ public class UITraining : SingletonBehaviour<UITraining> {
     /// plays three. The int index is cast straight to CharacterType.
     /// </summary>
     public void ButtonCharacters(int index) {
-        if (index == 1) {
+        if (index == (int)CharacterType.Janissary) {
             SingletonBehaviour<UITraining>.instance.ButtonBows(9);
             SingletonBehaviour<UITraining>.instance.ButtonHelmets(11);
             SingletonBehaviour<UITraining>.instance.ButtonArmors(7);
 
             shieldImage2.gameObject.SetActive(false);
             SingletonBehaviour<TrainingManager>.instance.ShieldUse -= 1;
-        } else if (index == 2) {
+        } else if (index == (int)CharacterType.Bogatyr) {
             SingletonBehaviour<UITraining>.instance.ButtonBows(10);
             SingletonBehaviour<UITraining>.instance.ButtonHelmets(12);
             SingletonBehaviour<UITraining>.instance.ButtonArmors(8);
 
             shieldImage2.gameObject.SetActive(false);
             SingletonBehaviour<TrainingManager>.instance.ShieldUse -= 1;
-        } else if (index == 3) {
+        } else if (index == (int)CharacterType.Templar) {
             SingletonBehaviour<UITraining>.instance.ButtonBows(11);
             SingletonBehaviour<UITraining>.instance.ButtonHelmets(13);
             SingletonBehaviour<UITraining>.instance.ButtonArmors(9);
