@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits on the same PhotonView as the match controller; bow state is streamed through
+/// A network object of its own, made by the match controller; bow state is streamed through
 /// OnPhotonSerializeView, discrete match events go through buffered RPCs.
 /// </summary>
 public class MultiSerializerScript : Photon.MonoBehaviour
