@@ -1741,11 +1741,8 @@ public class GameManager : SingletonBehaviour<GameManager>
         // enemy, before falling back to random ones.
         if (this.loadSPIs.Count > 0)
         {
-            if (this.loadSPIs.Count > 0)
-            {
-                spawnIndex = this.loadSPIs[0];
-                this.loadSPIs.RemoveAt(0);
-            }
+            spawnIndex = this.loadSPIs[0];
+            this.loadSPIs.RemoveAt(0);
         }
 
         Vector3 spawnPointPos = spawnPoints[spawnIndex].position;
